@@ -1,0 +1,158 @@
+using System.ComponentModel;
+using NetworkModel;
+using NetworkUI;
+using DownloadTool.Properties;
+using Utils;
+
+
+namespace DownloadTool.Blocks.ModbusRTU
+{
+    class Block_ModbusRtuHoldingRegRead32 : NodeViewModel
+    {
+        #region Static fields
+
+        public static string UIName = Resources.blModbusRTUHoldingRR32;
+
+        #endregion
+
+        #region Constants
+
+        private int InputsCount = 0;
+        private int OutputsCount = 1;
+
+        #endregion
+
+        #region Properties
+
+        [Category("Element")]
+        [ReadOnly(false)]
+        [LDisplayName("pSlaveAddr")]
+        [LDescription("pSlaveAddrDescr")]
+        public ushort SlaveAddr
+        {
+            get
+            {
+                return Parameters[0].Value;
+            }
+            set
+            {
+                if (value >= 1 && value <= 247)
+                {
+                    if (Parameters[0].Value != value)
+                    {
+                        Parameters[0].Value = value;
+                    }
+                }
+            }
+        }
+
+        [Category("Element")]
+        [ReadOnly(false)]
+        [LDisplayName("pRegAddr")]
+        [LDescription("pRegAddrDescr")]
+        public ushort RegAddr
+        {
+            get
+            {
+                return Parameters[1].Value;
+            }
+            set
+            {
+                if (value >= 0 && value <= 65535)
+                {
+                    if (Parameters[1].Value != value)
+                    {
+                        Parameters[1].Value = value;
+                    }
+                }
+            }
+        }
+
+        [Category("Element")]
+        [ReadOnly(false)]
+        [LDisplayName("pPollSpeed")]
+        [LDescription("pPollSpeedDescr")]
+        public eModbusPollingSpeed PollSpeed
+        {
+            get
+            {
+                return Parameters[2].Value;
+            }
+            set
+            {
+                if (value >= eModbusPollingSpeed.Ultra && value <= eModbusPollingSpeed.Slow)
+                {
+                    if (Parameters[2].Value != value)
+                    {
+                        Parameters[2].Value = value;
+                    }
+                }
+            }
+        }
+
+        [Category("Element")]
+        [ReadOnly(false)]
+        [LDisplayName("pFormatModbus32")]
+        [LDescription("pFormatModbus32Descr")]
+        public eModbus32BitDataFormat Format
+        {
+            get
+            {
+                return Parameters[3].Value;
+            }
+            set
+            {
+                if (value >= eModbus32BitDataFormat.INT32bit && value <= eModbus32BitDataFormat.UINT32bit)
+                {
+                    if (Parameters[3].Value != value)
+                    {
+                        Parameters[3].Value = value;
+                    }
+                }
+            }
+        }
+
+        [Category("Element")]
+        [ReadOnly(false)]
+        [LDisplayName("pByteOrderModbus32")]
+        [LDescription("pByteOrderModbus32Descr")]
+        public eModbus32BitByteOrder ByteOrder
+        {
+            get
+            {
+                return Parameters[4].Value;
+            }
+            set
+            {
+                if (value >= eModbus32BitByteOrder.BE_NoByteSwap && value <= eModbus32BitByteOrder.LE_WordSwap)
+                {
+                    if (Parameters[4].Value != value)
+                    {
+                        Parameters[4].Value = value;
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        #region Constructor
+
+        public Block_ModbusRtuHoldingRegRead32()
+            : base()
+        {
+            Name = UIName;
+            original_UIName = UIName;
+
+            OutputConnectors.Add(new ConnectorViewModel("Value"));
+
+            Parameters.Add(new ParameterViewModel("SlaveAddr", Resources.pSlaveAddr + ":", (ushort)1));
+            Parameters.Add(new ParameterViewModel("RegAddr", Resources.pRegAddr + ":", (ushort)0));
+            Parameters.Add(new ParameterViewModel("PollSpeed", Resources.pPollSpeed + ":", eModbusPollingSpeed.Medium));
+            Parameters.Add(new ParameterViewModel("Format", Resources.pFormatModbus32 + ":", eModbus32BitDataFormat.IEEE_Float32bit));
+            Parameters.Add(new ParameterViewModel("ByteOrder", Resources.pByteOrderModbus32 + ":", eModbus32BitByteOrder.LE_ByteSwap));
+        }
+
+        #endregion
+    }
+}

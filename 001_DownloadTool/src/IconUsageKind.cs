@@ -1,0 +1,8 @@
+namespace DownloadTool
+{
+    public enum IconUsageKind
+    {
+        WidgetPictureId,
+        StandbyPictureId
+    }
+}

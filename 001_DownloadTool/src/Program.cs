@@ -1,0 +1,41 @@
+/*
+ * Starts the editor: enables visual styles, sets the default text rendering, calls
+ * MainVar.LoadCustomFont, then runs MainForm until it closes; IsInDesignMode reports whether a
+ * designer hosts the code.
+ */
+using System;
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Windows.Forms.Integration;
+
+namespace DownloadTool
+{
+    static class Program
+    {
+        /// <summary>
+        /// Evaluated once, when the class is first initialized.
+        /// </summary>
+        private static bool designMode =
+            (LicenseManager.UsageMode == LicenseUsageMode.Designtime);
+
+        public static bool IsInDesignMode()
+        {
+            return designMode;
+        }
+
+        /// <summary>
+        /// Главная точка входа для приложения.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            
+            ElementHost host = new ElementHost();
+            MainVar.LoadCustomFont();
+
+            Application.Run(new MainForm());
+        }
+    }
+}

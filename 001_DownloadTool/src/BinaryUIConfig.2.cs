@@ -213,7 +213,7 @@ namespace DownloadTool
                     ushort properties_count = 0;
                     if (!MainVar.ColorsEqual(w.BackTextColor, Color.Transparent)) { config.AddRange(EncodeOptionalPropertySingleReg(PropertyType.PROPERTY_TYPE_BACK_COLOR_RGB565, MainVar.Color_to_RGB565(w.BackTextColor))); ++properties_count; }
                     if (!MainVar.ColorsEqual(w.TextColor, (dev.Parent as Device3).UIDefaultTextColor)) { config.AddRange(EncodeOptionalPropertySingleReg(PropertyType.PROPERTY_TYPE_TEXT_COLOR_RGB565, MainVar.Color_to_RGB565(w.TextColor))); ++properties_count; }
-                    if (w.Alignment != eTextAlignment.Left) { config.AddRange(EncodeOptionalPropertySingleReg(PropertyType.PROPERTY_TYPE_TEXT_ALIGNMENT, (ushort)w.Alignment)); ++properties_count; }
+                    if (w.Alignment != eAlignment.Left) { config.AddRange(EncodeOptionalPropertySingleReg(PropertyType.PROPERTY_TYPE_TEXT_ALIGNMENT, (ushort)w.Alignment)); ++properties_count; }
                     if (!String.IsNullOrEmpty(w.TextBefore)) { config.AddRange(EncodeOptionalPropertyMultiReg(PropertyType.PROPERTY_TYPE_TEXT_STRING_BEFORE, Common.SerializeParameter((AddDblProc(w.TextBefore))))); ++properties_count; }
                     if (!String.IsNullOrEmpty(w.TextAfter)) { config.AddRange(EncodeOptionalPropertyMultiReg(PropertyType.PROPERTY_TYPE_TEXT_STRING_AFTER, Common.SerializeParameter((AddDblProc(w.TextAfter))))); ++properties_count; }
                     if (!String.IsNullOrEmpty(w.TextCustomFormat)) { config.AddRange(EncodeOptionalPropertyMultiReg(PropertyType.PROPERTY_TYPE_TEXT_STRING_CUSTOM_FORMAT, Common.SerializeParameter(w.TextCustomFormat))); ++properties_count; }

@@ -1,10 +1,7 @@
-using Leonis3Configurator.Properties;
-using NetworkUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using ZoomAndPan;
 using Utils;
 
 namespace DownloadTool

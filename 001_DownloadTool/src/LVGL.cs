@@ -370,7 +370,7 @@ namespace DownloadTool
         public static  void  ChangeText(int obj_id, string txt)
         {
             System.Text.UTF8Encoding utf8 = new UTF8Encoding();
-            byte[] ba = utf8.GetBytes(txt);
+            byte[] ba = utf8.GetBytes(txt + "\0");
             LVGL.ChangeTextArr(obj_id, ba);
         }
 
@@ -382,7 +382,7 @@ namespace DownloadTool
         public static string CustomFormat(string customFmt, float val)
         {
             System.Text.UTF8Encoding utf8 = new UTF8Encoding();
-            byte[] fmt = utf8.GetBytes(customFmt);
+            byte[] fmt = utf8.GetBytes(customFmt + "\0");
             byte[] txtarr = new byte[100];
             LVGL.CustomFormat(fmt, val, txtarr);
             return utf8.GetString(txtarr).Trim(new char[] {'\0'});

@@ -31,11 +31,27 @@ namespace DownloadTool
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            
-            ElementHost host = new ElementHost();
+
+            try
+            {
+                CreateElementHost();
+            }
+            catch (Exception ex)
+            {
+                // Where WPF is absent (Mono) the WinForms program still starts.
+                Logger.toLog("WPF is not available: " + ex.Message);
+            }
             MainVar.LoadCustomFont();
 
             Application.Run(new MainForm());
+        }
+
+        /// <summary>
+        /// Kept apart from Main: where WPF is absent, this method fails when it is compiled.
+        /// </summary>
+        private static void CreateElementHost()
+        {
+            ElementHost host = new ElementHost();
         }
     }
 }

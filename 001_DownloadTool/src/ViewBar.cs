@@ -2,12 +2,9 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
-using System.Windows.Controls;
 using System.Drawing;
 
-using LVGL;
 using Utils;
-using LTransUtils;
 
 namespace DownloadTool
 {
@@ -34,10 +31,10 @@ namespace DownloadTool
         {
             if (Parent == null) return;
 
-            LVGL.LVGL.ChangeObjectSize(widjetID, Width, Height);
+            LVGL.ChangeObjectSize(widjetID, Width, Height);
             setRange();
-            LVGL.LVGL.ChangeBgColor(widjetID, BackColor);
-            LVGL.LVGL.ChangeObjectPartColor(widjetID, IndicatorColor, LVGL.LVGL.lvgl_Object_Part.LV_PART_INDICATOR);
+            LVGL.ChangeBgColor(widjetID, BackColor);
+            LVGL.ChangeObjectPartColor(widjetID, IndicatorColor, LVGL.lvgl_Object_Part.LV_PART_INDICATOR);
         }
 
         protected virtual void UpdateReadOnly()
@@ -86,7 +83,7 @@ namespace DownloadTool
                     _backColor = value;
                 else
                     _backColor = MainVar.RGB565_to_Color(MainVar.Color_to_RGB565(value));
-                if (Parent != null) LVGL.LVGL.ChangeBgColor(widjetID, _backColor);
+                if (Parent != null) LVGL.ChangeBgColor(widjetID, _backColor);
             }
         }
 
@@ -105,7 +102,7 @@ namespace DownloadTool
                     _indicatorColor = value;
                 else
                     _indicatorColor = MainVar.RGB565_to_Color(MainVar.Color_to_RGB565(value));
-                if (Parent != null) LVGL.LVGL.ChangeObjectPartColor(widjetID, _indicatorColor, LVGL.LVGL.lvgl_Object_Part.LV_PART_INDICATOR);
+                if (Parent != null) LVGL.ChangeObjectPartColor(widjetID, _indicatorColor, LVGL.lvgl_Object_Part.LV_PART_INDICATOR);
             }
         }
         #endregion
@@ -150,7 +147,7 @@ namespace DownloadTool
         }
         private void setRange()
         {
-            if (Parent != null) LVGL.LVGL.SetRange(widjetID, MinValue, MaxValue, StepSize);
+            if (Parent != null) LVGL.SetRange(widjetID, MinValue, MaxValue, StepSize);
         }
         
         [Category("Element"),DefaultValue(false)]
@@ -170,7 +167,7 @@ namespace DownloadTool
                         int b = Height;
                         Width = b;
                         Height = a;
-                        if (Parent != null) LVGL.LVGL.SetModeVertical(widjetID, _verticalMode ? 1 : 0);
+                        if (Parent != null) LVGL.SetModeVertical(widjetID, _verticalMode ? 1 : 0);
                     }
                 }
             }

@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Drawing.Design;
 
 using Utils;
-using LTransUtils;
-using LVGL;
 
 namespace DownloadTool
 {
@@ -48,14 +46,14 @@ namespace DownloadTool
         {
             if (Parent == null) return;
 
-            LVGL.LVGL.ChangeText(widjetID, ButtonArrayText);
-            LVGL.LVGL.ChangeFontSize(widjetID, LVGL.LVGL.FontSize2Lvgl(FontSize));
-            LVGL.LVGL.ChangeTextColor(widjetID, TextColor);
-            LVGL.LVGL.ChangeButtonArrayColor(widjetID, ButtonColor);
-            LVGL.LVGL.ChangeBgColor(widjetID, BackColor);
-            LVGL.LVGL.ChangeObjectSize(widjetID, Width, Height);
-            LVGL.LVGL.ChangeObjectBorderPadding(widjetID, BorderPadding);
-            LVGL.LVGL.ChangeObjectGap(widjetID, Gap);
+            LVGL.ChangeText(widjetID, ButtonArrayText);
+            LVGL.ChangeFontSize(widjetID, LVGL.FontSize2Lvgl(FontSize));
+            LVGL.ChangeTextColor(widjetID, TextColor);
+            LVGL.ChangeButtonArrayColor(widjetID, ButtonColor);
+            LVGL.ChangeBgColor(widjetID, BackColor);
+            LVGL.ChangeObjectSize(widjetID, Width, Height);
+            LVGL.ChangeObjectBorderPadding(widjetID, BorderPadding);
+            LVGL.ChangeObjectGap(widjetID, Gap);
         }
 
         protected override void UpdateReadOnly()
@@ -140,7 +138,7 @@ namespace DownloadTool
                 if (value != null)
                 {
                     _text = value;
-                    if (Parent != null) LVGL.LVGL.ChangeText(widjetID, ButtonArrayText);
+                    if (Parent != null) LVGL.ChangeText(widjetID, ButtonArrayText);
                 }
             }
         }
@@ -158,7 +156,7 @@ namespace DownloadTool
                 eFontSize old = _fontSize;
                 _fontSize = value;
                 if (!LoadMode) newSize = _fontSize != old;
-                if (Parent != null) LVGL.LVGL.ChangeFontSize(widjetID, LVGL.LVGL.FontSize2Lvgl(FontSize));
+                if (Parent != null) LVGL.ChangeFontSize(widjetID, LVGL.FontSize2Lvgl(FontSize));
             }
         }
 
@@ -176,7 +174,7 @@ namespace DownloadTool
                     _backColor = value;
                 else
                     _backColor = MainVar.RGB565_to_Color(MainVar.Color_to_RGB565(value));
-                if (Parent != null) LVGL.LVGL.ChangeBgColor(widjetID, _backColor);
+                if (Parent != null) LVGL.ChangeBgColor(widjetID, _backColor);
             }
         }
 
@@ -198,7 +196,7 @@ namespace DownloadTool
                         _textColor = value;
                     else
                         _textColor = MainVar.RGB565_to_Color(MainVar.Color_to_RGB565(value));
-                    if (Parent != null) LVGL.LVGL.ChangeTextColor(widjetID, _textColor);
+                    if (Parent != null) LVGL.ChangeTextColor(widjetID, _textColor);
                 }
             }
         }
@@ -237,7 +235,7 @@ namespace DownloadTool
                         _buttonColor = value;
                     else
                         _buttonColor = MainVar.RGB565_to_Color(MainVar.Color_to_RGB565(value));
-                    if (Parent != null) LVGL.LVGL.ChangeButtonArrayColor(widjetID, _buttonColor);
+                    if (Parent != null) LVGL.ChangeButtonArrayColor(widjetID, _buttonColor);
                 }
 
             }
@@ -277,7 +275,7 @@ namespace DownloadTool
                     _BorderColor = value;
                 else
                     _BorderColor = MainVar.RGB565_to_Color(MainVar.Color_to_RGB565(value));
-                if (Parent != null) LVGL.LVGL.ChangeObjectBorderColor(widjetID, _BorderColor, LVGL.LVGL.lvgl_Object_Part.LV_PART_MAIN);
+                if (Parent != null) LVGL.ChangeObjectBorderColor(widjetID, _BorderColor, LVGL.lvgl_Object_Part.LV_PART_MAIN);
             }
         }
 
@@ -292,7 +290,7 @@ namespace DownloadTool
                 if (value < 128)
                 {
                     _BorderPadding = value;
-                    if (Parent != null) LVGL.LVGL.ChangeObjectBorderPadding(widjetID, _BorderPadding);
+                    if (Parent != null) LVGL.ChangeObjectBorderPadding(widjetID, _BorderPadding);
                 }
             }
         }
@@ -308,7 +306,7 @@ namespace DownloadTool
                 if (value < 128)
                 {
                     _gap = value;
-                    if (Parent != null) LVGL.LVGL.ChangeObjectGap(widjetID, _gap);
+                    if (Parent != null) LVGL.ChangeObjectGap(widjetID, _gap);
                 }
             }
         }

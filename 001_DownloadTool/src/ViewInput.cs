@@ -292,7 +292,7 @@ namespace DownloadTool
         }
 
         [LDisplayName("pUserVarID")]
-        [LDescription("pUserVarIDDescr2")]
+        [LDescription("pUserVarIDDescr")]
         [RefreshProperties(RefreshProperties.All)]
         [Editor(typeof(UserVarIDEditor), typeof(UITypeEditor))]
         [TypeConverter(typeof(UserVarIDConverter))]

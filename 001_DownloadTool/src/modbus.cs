@@ -1,7 +1,6 @@
 using System;
 using System.IO.Ports;
 using System.Net.Sockets;
-using Belnotia_5Configurator.Properties;
 using System.Windows.Forms;
 
 namespace DownloadTool

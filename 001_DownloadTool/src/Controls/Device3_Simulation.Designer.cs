@@ -95,7 +95,7 @@ namespace DownloadTool.Controls {
         #region 必須先設定Transparent螢幕模擬区才會透明，必須Transparent Color
 
         private void InitializeComponent() {
-            this.displayPanel_DeviceSimulation1 = new DownloadTool.Controls.DisplayPanel_DeviceSimulation();
+            this.displayPanel_DeviceSimulation1 = new DownloadTool.DisplayPanel_DeviceSimulation();
             this.SuspendLayout();
             // 
             // displayPanel_DeviceSimulation1

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.IO.BACnet;
 using System.Threading;
-using Utils;
-using DownloadTool.Utils;
 
 namespace DownloadTool.Forms
 {

@@ -8,7 +8,6 @@ using System.ComponentModel;
 
 using NetworkModel;
 using Utils;
-using DownloadTool.Utility;
 
 namespace DownloadTool.Blocks.AnalogIO
 {

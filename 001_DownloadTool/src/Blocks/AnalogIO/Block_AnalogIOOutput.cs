@@ -7,7 +7,6 @@ using System.ComponentModel;
 
 using NetworkModel;
 using Utils;
-using DownloadTool.Utility;
 
 namespace DownloadTool.Blocks.AnalogIO
 {

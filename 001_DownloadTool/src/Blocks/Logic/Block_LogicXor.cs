@@ -1,5 +1,4 @@
 using NetworkModel;
-using ZoomAndPan;
 
 namespace DownloadTool.Blocks.Logic
 {

@@ -1,5 +1,4 @@
 using NetworkModel;
-using NetworkUI;
 using System.ComponentModel;
 using Utils;
 

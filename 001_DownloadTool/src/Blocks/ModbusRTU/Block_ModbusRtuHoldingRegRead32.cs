@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using NetworkModel;
-using NetworkUI;
 using DownloadTool.Properties;
 using Utils;
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using NetworkModel;
-using ZoomAndPan;
 using Utils;
 
 namespace DownloadTool.Blocks.ModbusRTU

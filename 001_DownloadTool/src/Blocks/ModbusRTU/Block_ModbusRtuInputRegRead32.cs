@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using NetworkModel;
-using DownloadTool.Propertygrid;
 using Utils;
 using DownloadTool.Properties;
 

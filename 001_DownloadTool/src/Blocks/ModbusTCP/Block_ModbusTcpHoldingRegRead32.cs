@@ -1,9 +1,5 @@
 using System.Net;
-using ScintillaNET;
 using NetworkModel;
-using DownloadTool.Core;
-using DownloadTool.Core.ViewModel;
-using DownloadTool.Core.ViewModel.PropertyGrid;
 using System.ComponentModel;
 using Utils;
 

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Management;
-using DownloadTool.Utils;
 using NetworkModel;
 using DownloadTool.Properties;
 using System.Windows;

@@ -1,10 +1,4 @@
 using System.Windows;
-using DownloadTool.Model;
-using DownloadTool.Utils;
-using System.Drawing.Drawing2D;
-using System.Windows.Controls;
-using WinformsVisual.Graphics;
-using WinformsVisual.ViewModel;
 using NetworkModel;
 
 namespace DownloadTool.Blocks.Tools

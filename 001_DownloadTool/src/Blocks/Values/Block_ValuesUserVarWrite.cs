@@ -3,7 +3,6 @@ using Utils;
 using System.ComponentModel;
 using DownloadTool.Blocks.Values;
 using System.Drawing.Design;
-using DownloadTool.L1;
 
 namespace DownloadTool.Blocks.Values
 {

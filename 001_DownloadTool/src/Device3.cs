@@ -1,0 +1,110 @@
+/*
+ * The device on the Screen tab: a frame around one DisplayPanel. Screens[0] is the main device;
+ * every auxiliary screen is another Device3 appended with AddScreen, and the one shown is the
+ * active one. The main device also holds the project's colours and its changed flag.
+ */
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace DownloadTool
+{
+    public class Device3 : UserControl
+    {
+        /// <summary>The screens of the project; index 0 is the main device.</summary>
+        public static List<Device3> Screens = new List<Device3>();
+
+        private Color _uiBackgroundColor = MainVar.DefUIBackgroundColor;
+        private Color _uiDefaultTextColor = MainVar.DefUITextColor;
+
+        public Device3()
+        {
+            DisplayPanel = new DisplayPanel { Location = new Point(96, 87) };
+            AutoScaleMode = AutoScaleMode.None;
+            BackColor = Color.White;
+            Size = new Size(512, 654);
+            Controls.Add(DisplayPanel);
+        }
+
+        [Browsable(false)]
+        public DisplayPanel DisplayPanel { get; private set; }
+
+        /// <summary>The grid that shows the selected widget; the main window hands it in.</summary>
+        [Browsable(false)]
+        public PropertyGrid propertyGrid { get; set; }
+
+        [Browsable(false)]
+        public ViewElement SelectedElement { get; set; }
+
+        /// <summary>Unsaved changes; set through MainVar.SetChanged.</summary>
+        [Browsable(false)]
+        public bool Changed { get; set; }
+
+        [Browsable(false)]
+        public int AuxScreenCount { get { return Math.Max(0, Screens.Count - 1); } }
+
+        [Category("Element"), LDisplayName("pUIBackgroundColor"), LDescription("pUIBackgroundColorDescr")]
+        public Color UIBackgroundColor
+        {
+            get { return _uiBackgroundColor; }
+            set
+            {
+                _uiBackgroundColor = value;
+                if (DisplayPanel.Active) LVGL.SetScreenBgColor(MainVar.Color_to_RGB565(value));
+                MainVar.SetChanged(true);
+            }
+        }
+
+        [Category("Element"), LDisplayName("pUIDefaultTextColor"), LDescription("pUIDefaultTextColorDescr")]
+        public Color UIDefaultTextColor
+        {
+            get { return _uiDefaultTextColor; }
+            set { _uiDefaultTextColor = value; MainVar.SetChanged(true); }
+        }
+
+        /// <summary>Makes the first device the main one, shown and active in the renderer.</summary>
+        public void Init()
+        {
+            if (Screens.Count == 0) Screens.Add(this);
+            if (Screens[0] == this) ShowScreen();
+        }
+
+        /// <summary>1 is the light theme; any other value the dark one.</summary>
+        public void SetTheme(int theme)
+        {
+            BackColor = theme == 1 ? Color.White : Color.Black;
+            DisplayPanel.BorderStyle = theme == 1 ? BorderStyle.Fixed3D : BorderStyle.None;
+            Refresh();
+        }
+
+        /// <summary>Appends an auxiliary screen beside this device and shows it.</summary>
+        public void AddScreen(Device3 screen)
+        {
+            Screens.Add(screen);
+            if (Parent != null && screen.Parent == null)
+            {
+                screen.Location = Location;
+                screen.Anchor = Anchor;
+                Parent.Controls.Add(screen);
+            }
+            screen.ShowScreen();
+        }
+
+        /// <summary>Shows this screen and makes its widgets the renderer's objects.</summary>
+        public void ShowScreen()
+        {
+            foreach (Device3 d in Screens)
+            {
+                if (d == this) continue;
+                d.DisplayPanel.Active = false;
+                d.Visible = false;
+            }
+            Visible = true;
+            DisplayPanel.Active = true;
+            LVGL.SetScreenBgColor(MainVar.Color_to_RGB565(Screens[0]._uiBackgroundColor));
+            BringToFront();
+        }
+    }
+}

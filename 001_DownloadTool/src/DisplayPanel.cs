@@ -1,0 +1,471 @@
+/*
+ * One device screen: the parent of its widgets (ViewElement), its password and its 100 screen
+ * texts, and the preview of the LVGL renderer. Only the active screen has its widgets in the
+ * renderer; the renderer's frame is painted as the panel's background.
+ */
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Utils;
+
+namespace DownloadTool
+{
+    public class DisplayPanel : UserControl
+    {
+        private static readonly byte[] frameBuffer = new byte[MainVar.DevWidth * MainVar.DevHeight * 2];
+        private static LVGL.FPtr keepAliveFlush = null;
+        private static Bitmap frame = null;
+
+        private readonly string[] _texts = new string[100];
+        private readonly List<ViewElement> _widgets = new List<ViewElement>();
+        private readonly Timer _renderTimer = new Timer { Interval = 40 };
+        private ushort _screenPassword = 0;
+        private bool _active = false;
+
+        public DisplayPanel()
+        {
+            DoubleBuffered = true;
+            BackColor = Color.White;
+            BackgroundImageLayout = ImageLayout.Stretch;
+            Margin = new Padding(0);
+            Size = new Size((int)(MainVar.DevWidth * MainVar.Zoom * MainVar.ScreenScale), (int)(MainVar.DevHeight * MainVar.Zoom * MainVar.ScreenScale));
+            _renderTimer.Tick += (s, e) => RenderFrame();
+        }
+
+        /// <summary>Starts the renderer once for the program; its callback copies each frame.</summary>
+        public static void InitRenderer()
+        {
+            if (keepAliveFlush != null) return;
+            keepAliveFlush = new LVGL.FPtr(FrameReady);
+            LVGL.Init(keepAliveFlush);
+        }
+
+        private static void FrameReady(int value)
+        {
+            LVGL.Flush(frameBuffer);
+            frame = FrameToBitmap(frameBuffer);
+        }
+
+        /// <summary>RGB565 little-endian pixels to a 32-bit bitmap.</summary>
+        public static Bitmap FrameToBitmap(byte[] rgb565)
+        {
+            int[] argb = new int[MainVar.DevWidth * MainVar.DevHeight];
+            for (int i = 0; i < argb.Length; i++)
+            {
+                int c = rgb565[2 * i] | (rgb565[2 * i + 1] << 8);
+                int r = (c >> 11) & 0x1F, g = (c >> 5) & 0x3F, b = c & 0x1F;
+                argb[i] = unchecked((int)0xFF000000) | (((r << 3) | (r >> 2)) << 16) | (((g << 2) | (g >> 4)) << 8) | ((b << 3) | (b >> 2));
+            }
+            Bitmap bmp = new Bitmap(MainVar.DevWidth, MainVar.DevHeight, PixelFormat.Format32bppArgb);
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.WriteOnly, bmp.PixelFormat);
+            try
+            {
+                if (data.Stride == bmp.Width * 4) Marshal.Copy(argb, 0, data.Scan0, argb.Length);
+                else for (int y = 0; y < bmp.Height; y++) Marshal.Copy(argb, y * bmp.Width, data.Scan0 + y * data.Stride, bmp.Width);
+            }
+            finally { bmp.UnlockBits(data); }
+            return bmp;
+        }
+
+        /// <summary>Lets the renderer draw and shows its latest frame.</summary>
+        public void RenderFrame()
+        {
+            if (!_active || keepAliveFlush == null) return;
+            LVGL.Process();
+            if (frame != null && !ReferenceEquals(BackgroundImage, frame))
+            {
+                Image old = BackgroundImage;
+                BackgroundImage = frame;
+                if (old != null) old.Dispose();
+            }
+        }
+
+        /// <summary>True while this screen's widgets are the renderer's objects. Activating a screen
+        /// clears the renderer and creates the objects of its widgets anew.</summary>
+        [Browsable(false)]
+        public bool Active
+        {
+            get { return _active; }
+            set
+            {
+                if (value && !_active)
+                {
+                    InitRenderer();
+                    LVGL.ClearScreen();
+                    foreach (ViewElement el in _widgets) CreateLVGLObject(el);
+                }
+                _active = value;
+                _renderTimer.Enabled = value;
+            }
+        }
+
+        [Browsable(false)]
+        public bool MultiSelect { get; set; }
+
+        [Browsable(false)]
+        public List<ViewElement> Widgets { get { return _widgets; } }
+
+        [Browsable(false)] public IEnumerable<ViewButton> ListButton { get { return _widgets.OfType<ViewButton>(); } }
+        [Browsable(false)] public IEnumerable<ViewIcon> ListIcon { get { return _widgets.OfType<ViewIcon>(); } }
+        [Browsable(false)] public IEnumerable<ViewText> ListText { get { return _widgets.OfType<ViewText>(); } }
+        [Browsable(false)] public IEnumerable<ViewSlider> ListSlider { get { return _widgets.OfType<ViewSlider>(); } }
+        [Browsable(false)] public IEnumerable<ViewBar> ListBar { get { return _widgets.OfType<ViewBar>(); } }
+        [Browsable(false)] public IEnumerable<ViewSwitch> ListSwitch { get { return _widgets.OfType<ViewSwitch>(); } }
+        [Browsable(false)] public IEnumerable<ViewImageButton> ListImageButton { get { return _widgets.OfType<ViewImageButton>(); } }
+        [Browsable(false)] public IEnumerable<ViewInput> ListInput { get { return _widgets.OfType<ViewInput>(); } }
+        [Browsable(false)] public IEnumerable<ViewButtonArray> ListButtonArray { get { return _widgets.OfType<ViewButtonArray>(); } }
+
+        [Category("Screen")]
+        public UInt16 ScreenPassword
+        {
+            get { return _screenPassword; }
+            set { _screenPassword = value; MainVar.SetChanged(true); }
+        }
+
+        private void SetText(int index, string value)
+        {
+            _texts[index] = value;
+            MainVar.SetChanged(true);
+        }
+
+        [Category("Texts")]
+        public String Text_1 { get { return _texts[0]; } set { SetText(0, value); } }
+
+        [Category("Texts")]
+        public String Text_2 { get { return _texts[1]; } set { SetText(1, value); } }
+
+        [Category("Texts")]
+        public String Text_3 { get { return _texts[2]; } set { SetText(2, value); } }
+
+        [Category("Texts")]
+        public String Text_4 { get { return _texts[3]; } set { SetText(3, value); } }
+
+        [Category("Texts")]
+        public String Text_5 { get { return _texts[4]; } set { SetText(4, value); } }
+
+        [Category("Texts")]
+        public String Text_6 { get { return _texts[5]; } set { SetText(5, value); } }
+
+        [Category("Texts")]
+        public String Text_7 { get { return _texts[6]; } set { SetText(6, value); } }
+
+        [Category("Texts")]
+        public String Text_8 { get { return _texts[7]; } set { SetText(7, value); } }
+
+        [Category("Texts")]
+        public String Text_9 { get { return _texts[8]; } set { SetText(8, value); } }
+
+        [Category("Texts")]
+        public String Text_10 { get { return _texts[9]; } set { SetText(9, value); } }
+
+        [Category("Texts")]
+        public String Text_11 { get { return _texts[10]; } set { SetText(10, value); } }
+
+        [Category("Texts")]
+        public String Text_12 { get { return _texts[11]; } set { SetText(11, value); } }
+
+        [Category("Texts")]
+        public String Text_13 { get { return _texts[12]; } set { SetText(12, value); } }
+
+        [Category("Texts")]
+        public String Text_14 { get { return _texts[13]; } set { SetText(13, value); } }
+
+        [Category("Texts")]
+        public String Text_15 { get { return _texts[14]; } set { SetText(14, value); } }
+
+        [Category("Texts")]
+        public String Text_16 { get { return _texts[15]; } set { SetText(15, value); } }
+
+        [Category("Texts")]
+        public String Text_17 { get { return _texts[16]; } set { SetText(16, value); } }
+
+        [Category("Texts")]
+        public String Text_18 { get { return _texts[17]; } set { SetText(17, value); } }
+
+        [Category("Texts")]
+        public String Text_19 { get { return _texts[18]; } set { SetText(18, value); } }
+
+        [Category("Texts")]
+        public String Text_20 { get { return _texts[19]; } set { SetText(19, value); } }
+
+        [Category("Texts")]
+        public String Text_21 { get { return _texts[20]; } set { SetText(20, value); } }
+
+        [Category("Texts")]
+        public String Text_22 { get { return _texts[21]; } set { SetText(21, value); } }
+
+        [Category("Texts")]
+        public String Text_23 { get { return _texts[22]; } set { SetText(22, value); } }
+
+        [Category("Texts")]
+        public String Text_24 { get { return _texts[23]; } set { SetText(23, value); } }
+
+        [Category("Texts")]
+        public String Text_25 { get { return _texts[24]; } set { SetText(24, value); } }
+
+        [Category("Texts")]
+        public String Text_26 { get { return _texts[25]; } set { SetText(25, value); } }
+
+        [Category("Texts")]
+        public String Text_27 { get { return _texts[26]; } set { SetText(26, value); } }
+
+        [Category("Texts")]
+        public String Text_28 { get { return _texts[27]; } set { SetText(27, value); } }
+
+        [Category("Texts")]
+        public String Text_29 { get { return _texts[28]; } set { SetText(28, value); } }
+
+        [Category("Texts")]
+        public String Text_30 { get { return _texts[29]; } set { SetText(29, value); } }
+
+        [Category("Texts")]
+        public String Text_31 { get { return _texts[30]; } set { SetText(30, value); } }
+
+        [Category("Texts")]
+        public String Text_32 { get { return _texts[31]; } set { SetText(31, value); } }
+
+        [Category("Texts")]
+        public String Text_33 { get { return _texts[32]; } set { SetText(32, value); } }
+
+        [Category("Texts")]
+        public String Text_34 { get { return _texts[33]; } set { SetText(33, value); } }
+
+        [Category("Texts")]
+        public String Text_35 { get { return _texts[34]; } set { SetText(34, value); } }
+
+        [Category("Texts")]
+        public String Text_36 { get { return _texts[35]; } set { SetText(35, value); } }
+
+        [Category("Texts")]
+        public String Text_37 { get { return _texts[36]; } set { SetText(36, value); } }
+
+        [Category("Texts")]
+        public String Text_38 { get { return _texts[37]; } set { SetText(37, value); } }
+
+        [Category("Texts")]
+        public String Text_39 { get { return _texts[38]; } set { SetText(38, value); } }
+
+        [Category("Texts")]
+        public String Text_40 { get { return _texts[39]; } set { SetText(39, value); } }
+
+        [Category("Texts")]
+        public String Text_41 { get { return _texts[40]; } set { SetText(40, value); } }
+
+        [Category("Texts")]
+        public String Text_42 { get { return _texts[41]; } set { SetText(41, value); } }
+
+        [Category("Texts")]
+        public String Text_43 { get { return _texts[42]; } set { SetText(42, value); } }
+
+        [Category("Texts")]
+        public String Text_44 { get { return _texts[43]; } set { SetText(43, value); } }
+
+        [Category("Texts")]
+        public String Text_45 { get { return _texts[44]; } set { SetText(44, value); } }
+
+        [Category("Texts")]
+        public String Text_46 { get { return _texts[45]; } set { SetText(45, value); } }
+
+        [Category("Texts")]
+        public String Text_47 { get { return _texts[46]; } set { SetText(46, value); } }
+
+        [Category("Texts")]
+        public String Text_48 { get { return _texts[47]; } set { SetText(47, value); } }
+
+        [Category("Texts")]
+        public String Text_49 { get { return _texts[48]; } set { SetText(48, value); } }
+
+        [Category("Texts")]
+        public String Text_50 { get { return _texts[49]; } set { SetText(49, value); } }
+
+        [Category("Texts")]
+        public String Text_51 { get { return _texts[50]; } set { SetText(50, value); } }
+
+        [Category("Texts")]
+        public String Text_52 { get { return _texts[51]; } set { SetText(51, value); } }
+
+        [Category("Texts")]
+        public String Text_53 { get { return _texts[52]; } set { SetText(52, value); } }
+
+        [Category("Texts")]
+        public String Text_54 { get { return _texts[53]; } set { SetText(53, value); } }
+
+        [Category("Texts")]
+        public String Text_55 { get { return _texts[54]; } set { SetText(54, value); } }
+
+        [Category("Texts")]
+        public String Text_56 { get { return _texts[55]; } set { SetText(55, value); } }
+
+        [Category("Texts")]
+        public String Text_57 { get { return _texts[56]; } set { SetText(56, value); } }
+
+        [Category("Texts")]
+        public String Text_58 { get { return _texts[57]; } set { SetText(57, value); } }
+
+        [Category("Texts")]
+        public String Text_59 { get { return _texts[58]; } set { SetText(58, value); } }
+
+        [Category("Texts")]
+        public String Text_60 { get { return _texts[59]; } set { SetText(59, value); } }
+
+        [Category("Texts")]
+        public String Text_61 { get { return _texts[60]; } set { SetText(60, value); } }
+
+        [Category("Texts")]
+        public String Text_62 { get { return _texts[61]; } set { SetText(61, value); } }
+
+        [Category("Texts")]
+        public String Text_63 { get { return _texts[62]; } set { SetText(62, value); } }
+
+        [Category("Texts")]
+        public String Text_64 { get { return _texts[63]; } set { SetText(63, value); } }
+
+        [Category("Texts")]
+        public String Text_65 { get { return _texts[64]; } set { SetText(64, value); } }
+
+        [Category("Texts")]
+        public String Text_66 { get { return _texts[65]; } set { SetText(65, value); } }
+
+        [Category("Texts")]
+        public String Text_67 { get { return _texts[66]; } set { SetText(66, value); } }
+
+        [Category("Texts")]
+        public String Text_68 { get { return _texts[67]; } set { SetText(67, value); } }
+
+        [Category("Texts")]
+        public String Text_69 { get { return _texts[68]; } set { SetText(68, value); } }
+
+        [Category("Texts")]
+        public String Text_70 { get { return _texts[69]; } set { SetText(69, value); } }
+
+        [Category("Texts")]
+        public String Text_71 { get { return _texts[70]; } set { SetText(70, value); } }
+
+        [Category("Texts")]
+        public String Text_72 { get { return _texts[71]; } set { SetText(71, value); } }
+
+        [Category("Texts")]
+        public String Text_73 { get { return _texts[72]; } set { SetText(72, value); } }
+
+        [Category("Texts")]
+        public String Text_74 { get { return _texts[73]; } set { SetText(73, value); } }
+
+        [Category("Texts")]
+        public String Text_75 { get { return _texts[74]; } set { SetText(74, value); } }
+
+        [Category("Texts")]
+        public String Text_76 { get { return _texts[75]; } set { SetText(75, value); } }
+
+        [Category("Texts")]
+        public String Text_77 { get { return _texts[76]; } set { SetText(76, value); } }
+
+        [Category("Texts")]
+        public String Text_78 { get { return _texts[77]; } set { SetText(77, value); } }
+
+        [Category("Texts")]
+        public String Text_79 { get { return _texts[78]; } set { SetText(78, value); } }
+
+        [Category("Texts")]
+        public String Text_80 { get { return _texts[79]; } set { SetText(79, value); } }
+
+        [Category("Texts")]
+        public String Text_81 { get { return _texts[80]; } set { SetText(80, value); } }
+
+        [Category("Texts")]
+        public String Text_82 { get { return _texts[81]; } set { SetText(81, value); } }
+
+        [Category("Texts")]
+        public String Text_83 { get { return _texts[82]; } set { SetText(82, value); } }
+
+        [Category("Texts")]
+        public String Text_84 { get { return _texts[83]; } set { SetText(83, value); } }
+
+        [Category("Texts")]
+        public String Text_85 { get { return _texts[84]; } set { SetText(84, value); } }
+
+        [Category("Texts")]
+        public String Text_86 { get { return _texts[85]; } set { SetText(85, value); } }
+
+        [Category("Texts")]
+        public String Text_87 { get { return _texts[86]; } set { SetText(86, value); } }
+
+        [Category("Texts")]
+        public String Text_88 { get { return _texts[87]; } set { SetText(87, value); } }
+
+        [Category("Texts")]
+        public String Text_89 { get { return _texts[88]; } set { SetText(88, value); } }
+
+        [Category("Texts")]
+        public String Text_90 { get { return _texts[89]; } set { SetText(89, value); } }
+
+        [Category("Texts")]
+        public String Text_91 { get { return _texts[90]; } set { SetText(90, value); } }
+
+        [Category("Texts")]
+        public String Text_92 { get { return _texts[91]; } set { SetText(91, value); } }
+
+        [Category("Texts")]
+        public String Text_93 { get { return _texts[92]; } set { SetText(92, value); } }
+
+        [Category("Texts")]
+        public String Text_94 { get { return _texts[93]; } set { SetText(93, value); } }
+
+        [Category("Texts")]
+        public String Text_95 { get { return _texts[94]; } set { SetText(94, value); } }
+
+        [Category("Texts")]
+        public String Text_96 { get { return _texts[95]; } set { SetText(95, value); } }
+
+        [Category("Texts")]
+        public String Text_97 { get { return _texts[96]; } set { SetText(96, value); } }
+
+        [Category("Texts")]
+        public String Text_98 { get { return _texts[97]; } set { SetText(97, value); } }
+
+        [Category("Texts")]
+        public String Text_99 { get { return _texts[98]; } set { SetText(98, value); } }
+
+        [Category("Texts")]
+        public String Text_100 { get { return _texts[99]; } set { SetText(99, value); } }
+
+        /// <summary>Adds the widget to the screen and, when the screen is active, creates its renderer
+        /// object; a widget added while loading is neither selected nor marks the project changed.</summary>
+        public ViewElement AddWidjet(WidgetType type, short x, short y, int width, int height, string text, ViewElement el, bool loading)
+        {
+            el.LoadMode = true;
+            el.wType = type;
+            el.PositionX = x;
+            el.PositionY = y;
+            el.Width = width;
+            el.Height = height;
+            _widgets.Add(el);
+            Controls.Add(el);
+            el.BringToFront();
+            if (_active) CreateLVGLObject(el, text);
+            el.LoadMode = false;
+            if (!loading)
+            {
+                el.Selected = true;
+                MainVar.SetChanged(true);
+            }
+            return el;
+        }
+
+        private static void CreateLVGLObject(ViewElement el, string text = null)
+        {
+            el.widjetID = LVGL.CreateObject((int)el.wType, el.PositionX, el.PositionY, el.Width, el.Height, text ?? el.Text ?? "");
+            el.UpdateLVGLObject();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) _renderTimer.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+}

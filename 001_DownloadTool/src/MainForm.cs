@@ -1,0 +1,239 @@
+/*
+ * The main window: the Screen tab with the device (Device3.Screens[0]), the Scheme tab that hosts
+ * the logic scheme in an ElementHost where WPF is present, the Icons tab with the IconList, the
+ * property grid of the selected element, the connection settings that the device dialogs read
+ * from Config, and a status strip with the used UI-config and icons storage.
+ */
+using System;
+using System.Drawing;
+using System.IO.Ports;
+using System.Windows.Forms;
+using DownloadTool.Properties;
+
+namespace DownloadTool
+{
+    public partial class MainForm : Form
+    {
+        /// <summary>Size of the device's icon storage, as IconList checks it.</summary>
+        public const long IconsStorageSize = 6422528;
+
+        public static MainForm MainF = null;
+        public static IconList IList = null;
+        public static IntPtr MainHandle = IntPtr.Zero;
+
+        public Device3 MainDevice = null;
+        public bool emulateMode = false;
+
+        private readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+        private readonly TabPage tabScreen = new TabPage(Resources.tsScreen) { Name = "tabScreen", AutoScroll = true };
+        private readonly TabPage tabScheme = new TabPage(Resources.tsScheme) { Name = "tabScheme" };
+        private readonly TabPage tabIcons = new TabPage(Resources.tsIcons) { Name = "tabIcons" };
+        private readonly PropertyGrid propertyGrid = new PropertyGrid { Dock = DockStyle.Fill };
+        private readonly ToolStripStatusLabel lblUsedConfigStorage = new ToolStripStatusLabel();
+        private readonly ToolStripStatusLabel lblUsedIconsStorage = new ToolStripStatusLabel();
+
+        private readonly RadioButton rbRTU = new RadioButton { Text = Resources.rbRTU, AutoSize = true };
+        private readonly RadioButton rbTcp = new RadioButton { Text = Resources.rbTcp, AutoSize = true };
+        private readonly ComboBox cbPort = new ComboBox();
+        private readonly ComboBox cbBaud = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox cbDataBits = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox cbParity = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox cbStopBits = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly TextBox edIpAddr = new TextBox();
+        private readonly NumericUpDown edIpPort = new NumericUpDown { Minimum = 1, Maximum = 65535 };
+        private readonly NumericUpDown edSlaveAdr = new NumericUpDown { Minimum = 0, Maximum = 247 };
+        private readonly CheckBox cbBroadcast = new CheckBox { Text = Resources.cbBroadcast, AutoSize = true };
+
+        /// <summary>The logic scheme's host, or null where WPF is absent.</summary>
+        public Control SchemeHost { get; private set; }
+
+        public MainForm()
+        {
+            MainF = this;
+            Text = "DownloadTool";
+            ClientSize = new Size(1100, 760);
+            StartPosition = FormStartPosition.CenterScreen;
+
+            var status = new StatusStrip();
+            status.Items.AddRange(new ToolStripItem[] { lblUsedConfigStorage, lblUsedIconsStorage });
+
+            var split = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel2 };
+            tabs.TabPages.AddRange(new[] { tabScreen, tabScheme, tabIcons });
+            split.Panel1.Controls.Add(tabs);
+            split.Panel2.Controls.Add(propertyGrid);
+            split.Panel2.Controls.Add(CreateConnectionSettings());
+            Controls.Add(split);
+            Controls.Add(status);
+            split.SplitterDistance = Math.Max(100, ClientSize.Width - 360);
+
+            IList = new IconList { Dock = DockStyle.Fill };
+            MainVar.IconList = IList;
+            tabIcons.Controls.Add(IList);
+
+            MainDevice = new Device3 { Location = new Point(8, 8) };
+            MainDevice.propertyGrid = propertyGrid;
+            tabScreen.Controls.Add(MainDevice);
+            MainDevice.Init();
+            MainDevice.SetTheme(Config.Instance.DeviceTheme);
+
+            try
+            {
+                CreateSchemeHost();
+            }
+            catch (Exception ex)
+            {
+                tabScheme.Controls.Add(new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter, Text = "The logic scheme needs WPF, which this system lacks (" + ex.GetType().Name + ")." });
+            }
+
+            LoadConnectionSettings();
+            MainVar.SetChanged(false);
+            Device_UpdateUsedIconsStorageInfo();
+        }
+
+        /// <summary>Hosts the logic scheme; throws where WPF cannot be loaded.</summary>
+        private void CreateSchemeHost()
+        {
+            var host = new System.Windows.Forms.Integration.ElementHost { Dock = DockStyle.Fill };
+            tabScheme.Controls.Add(host);
+            SchemeHost = host;
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            MainHandle = Handle;
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == Logger.WM_CH_VERS)
+                Config.Instance.FileSystemVers = (ushort)m.WParam.ToInt32();
+            base.WndProc(ref m);
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            if (e.Cancel) return;
+            StoreConnectionSettings();
+            try { Config.Instance.Save(); } catch (Exception ex) { Logger.toLog(ex.Message); }
+        }
+
+        /// <summary>Shows the size of the binary UI config of the project.</summary>
+        public void Device_UpdateUsedConfigStorage()
+        {
+            if (MainDevice == null) return;
+            string err;
+            ushort[] cfg = BinaryUIConfig.MakeBinaryUIConfig(MainDevice, out err);
+            lblUsedConfigStorage.Text = cfg == null ? err : string.Format(Resources.lUsedUIConfigStorageInfoText, cfg.Length * 2);
+        }
+
+        /// <summary>Shows the size of the icons against the device's icon storage.</summary>
+        public void Device_UpdateUsedIconsStorageInfo()
+        {
+            if (IList == null) return;
+            long size = IList.GetAllIconsSize();
+            lblUsedIconsStorage.Text = string.Format(Resources.lUsedIconsStorageInfoText, size, IconsStorageSize, size * 100 / IconsStorageSize);
+        }
+
+        public bool MainF_IsTCPchecked()
+        {
+            return rbTcp.Checked;
+        }
+
+        #region Connection settings
+        private static readonly string[] Baudrates = { "230400", "115200", "57600", "38400", "19200", "9600", "4800", "2400", "1200", "600", "300", "100" };
+
+        private Control CreateConnectionSettings()
+        {
+            var grid = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoSize = true };
+            grid.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+            grid.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
+            var mode = new FlowLayoutPanel { AutoSize = true, Dock = DockStyle.Fill };
+            mode.Controls.AddRange(new Control[] { rbRTU, rbTcp });
+            grid.Controls.Add(mode);
+            grid.SetColumnSpan(mode, 2);
+            cbPort.Items.AddRange(SerialPort.GetPortNames());
+            cbBaud.Items.AddRange(Baudrates);
+            cbDataBits.Items.AddRange(new object[] { "5", "6", "7", "8" });
+            cbParity.Items.AddRange(new object[] { "None", "Odd", "Even", "Mark", "Space" });
+            cbStopBits.Items.AddRange(new object[] { "1", "1.5", "2" });
+            AddRow(grid, Resources.lPort, cbPort);
+            AddRow(grid, Resources.lBaud, cbBaud);
+            AddRow(grid, Resources.lDataBits, cbDataBits);
+            AddRow(grid, Resources.lParity, cbParity);
+            AddRow(grid, Resources.lStopBits, cbStopBits);
+            AddRow(grid, Resources.lIPAddr, edIpAddr);
+            AddRow(grid, Resources.lIPPort, edIpPort);
+            AddRow(grid, Resources.lSlaveAddr, edSlaveAdr);
+            grid.Controls.Add(cbBroadcast);
+            grid.SetColumnSpan(cbBroadcast, 2);
+            rbRTU.CheckedChanged += (s, e) => UpdateConnectionControls();
+            var box = new GroupBox { Text = "Connection", Dock = DockStyle.Bottom, Height = 300 };
+            box.Controls.Add(grid);
+            return box;
+        }
+
+        private static void AddRow(TableLayoutPanel grid, string caption, Control edit)
+        {
+            edit.Dock = DockStyle.Fill;
+            grid.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
+            grid.Controls.Add(edit);
+        }
+
+        private void UpdateConnectionControls()
+        {
+            foreach (Control c in new Control[] { cbPort, cbBaud, cbDataBits, cbParity, cbStopBits })
+                c.Enabled = rbRTU.Checked;
+            edIpAddr.Enabled = edIpPort.Enabled = !rbRTU.Checked;
+        }
+
+        private static void SelectIndex(ComboBox cb, int index)
+        {
+            cb.SelectedIndex = index >= 0 && index < cb.Items.Count ? index : -1;
+        }
+
+        private void LoadConnectionSettings()
+        {
+            Config cfg = Config.Instance;
+            rbRTU.Checked = !cfg.UseGateway;
+            rbTcp.Checked = cfg.UseGateway;
+            cbPort.Text = cfg.ComName;
+            SelectIndex(cbBaud, cfg.baudid);
+            SelectIndex(cbDataBits, cfg.databits);
+            SelectIndex(cbParity, cfg.parity);
+            SelectIndex(cbStopBits, cfg.stopbits);
+            edIpAddr.Text = cfg.IpAddr;
+            edIpPort.Value = Math.Max(edIpPort.Minimum, Math.Min(edIpPort.Maximum, cfg.IpPort));
+            edSlaveAdr.Value = Math.Min(edSlaveAdr.Maximum, cfg.slaveId);
+            cbBroadcast.Checked = cfg.Broadcast;
+            UpdateConnectionControls();
+            foreach (Control c in new Control[] { rbTcp, cbPort, cbBaud, cbDataBits, cbParity, cbStopBits, edIpAddr, edIpPort, edSlaveAdr, cbBroadcast })
+            {
+                c.TextChanged += (s, e) => StoreConnectionSettings();
+                c.Leave += (s, e) => StoreConnectionSettings();
+            }
+            rbTcp.CheckedChanged += (s, e) => StoreConnectionSettings();
+            cbBroadcast.CheckedChanged += (s, e) => StoreConnectionSettings();
+            edIpPort.ValueChanged += (s, e) => StoreConnectionSettings();
+            edSlaveAdr.ValueChanged += (s, e) => StoreConnectionSettings();
+        }
+
+        /// <summary>Writes the settings into Config, where the device dialogs read them.</summary>
+        private void StoreConnectionSettings()
+        {
+            Config cfg = Config.Instance;
+            cfg.UseGateway = rbTcp.Checked;
+            cfg.ComName = cbPort.Text.Trim();
+            if (cbBaud.SelectedIndex >= 0) cfg.baudid = cbBaud.SelectedIndex;
+            if (cbDataBits.SelectedIndex >= 0) cfg.databits = cbDataBits.SelectedIndex;
+            if (cbParity.SelectedIndex >= 0) cfg.parity = cbParity.SelectedIndex;
+            if (cbStopBits.SelectedIndex >= 0) cfg.stopbits = cbStopBits.SelectedIndex;
+            cfg.IpAddr = edIpAddr.Text.Trim();
+            cfg.IpPort = (int)edIpPort.Value;
+            cfg.slaveId = (byte)edSlaveAdr.Value;
+            cfg.Broadcast = cbBroadcast.Checked;
+        }
+        #endregion
+    }
+}

@@ -41,8 +41,9 @@ namespace DownloadTool
         public static void InitRenderer()
         {
             if (keepAliveFlush != null) return;
-            keepAliveFlush = new LVGL.FPtr(FrameReady);
-            LVGL.Init(keepAliveFlush);
+            var flush = new LVGL.FPtr(FrameReady);
+            LVGL.Init(flush);
+            keepAliveFlush = flush;
         }
 
         private static void FrameReady(int value)

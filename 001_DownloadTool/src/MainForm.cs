@@ -32,17 +32,17 @@ namespace DownloadTool
         private readonly ToolStripStatusLabel lblUsedConfigStorage = new ToolStripStatusLabel();
         private readonly ToolStripStatusLabel lblUsedIconsStorage = new ToolStripStatusLabel();
 
-        private readonly RadioButton rbRTU = new RadioButton { Text = Resources.rbRTU, AutoSize = true };
-        private readonly RadioButton rbTcp = new RadioButton { Text = Resources.rbTcp, AutoSize = true };
-        private readonly ComboBox cbPort = new ComboBox();
-        private readonly ComboBox cbBaud = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-        private readonly ComboBox cbDataBits = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-        private readonly ComboBox cbParity = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-        private readonly ComboBox cbStopBits = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-        private readonly TextBox edIpAddr = new TextBox();
-        private readonly NumericUpDown edIpPort = new NumericUpDown { Minimum = 1, Maximum = 65535 };
-        private readonly NumericUpDown edSlaveAdr = new NumericUpDown { Minimum = 0, Maximum = 247 };
-        private readonly CheckBox cbBroadcast = new CheckBox { Text = Resources.cbBroadcast, AutoSize = true };
+        private readonly RadioButton rbRTU = new RadioButton { Name = "rbRTU", Text = Resources.rbRTU, AutoSize = true };
+        private readonly RadioButton rbTcp = new RadioButton { Name = "rbTcp", Text = Resources.rbTcp, AutoSize = true };
+        private readonly ComboBox cbPort = new ComboBox { Name = "cbPort" };
+        private readonly ComboBox cbBaud = new ComboBox { Name = "cbBaud", DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox cbDataBits = new ComboBox { Name = "cbDataBits", DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox cbParity = new ComboBox { Name = "cbParity", DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox cbStopBits = new ComboBox { Name = "cbStopBits", DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly TextBox edIpAddr = new TextBox { Name = "edIpAddr" };
+        private readonly NumericUpDown edIpPort = new NumericUpDown { Name = "edIpPort", Minimum = 1, Maximum = 65535 };
+        private readonly NumericUpDown edSlaveAdr = new NumericUpDown { Name = "edSlaveAdr", Minimum = 0, Maximum = 247 };
+        private readonly CheckBox cbBroadcast = new CheckBox { Name = "cbBroadcast", Text = Resources.cbBroadcast, AutoSize = true };
 
         /// <summary>The logic scheme's host, or null where WPF is absent.</summary>
         public Control SchemeHost { get; private set; }
@@ -70,6 +70,7 @@ namespace DownloadTool
             MainVar.IconList = IList;
             tabIcons.Controls.Add(IList);
 
+            Device3.Screens.Clear();
             MainDevice = new Device3 { Location = new Point(8, 8) };
             MainDevice.propertyGrid = propertyGrid;
             tabScreen.Controls.Add(MainDevice);

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace DownloadTool
@@ -90,6 +91,31 @@ namespace DownloadTool
                 Parent.Controls.Add(screen);
             }
             screen.ShowScreen();
+        }
+
+        /// <summary>The screen shown now.</summary>
+        public static Device3 Current { get { return Screens.FirstOrDefault(d => d.DisplayPanel.Active) ?? Screens.FirstOrDefault(); } }
+
+        /// <summary>Removes an auxiliary screen and shows the main one.</summary>
+        public void DeleteScreen(Device3 screen)
+        {
+            if (screen == Screens[0] || !Screens.Remove(screen)) return;
+            screen.DisplayPanel.Active = false;
+            if (screen.Parent != null) screen.Parent.Controls.Remove(screen);
+            screen.Dispose();
+            Screens[0].ShowScreen();
+            MainVar.SetChanged(true);
+        }
+
+        /// <summary>Empties the project: no auxiliary screen, no widget, the default colours.</summary>
+        public void Clear()
+        {
+            foreach (Device3 d in Screens.Skip(1).ToList()) DeleteScreen(d);
+            ShowScreen();
+            DisplayPanel.Clear();
+            UIBackgroundColor = MainVar.DefUIBackgroundColor;
+            UIDefaultTextColor = MainVar.DefUITextColor;
+            MainVar.SetChanged(false);
         }
 
         /// <summary>Shows this screen and makes its widgets the renderer's objects.</summary>

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
+using System.Text;
 
 namespace DownloadTool
 {
@@ -18,24 +18,21 @@ namespace DownloadTool
             list = new List<ViewElement>();
             if (copylist != null) list.AddRange(copylist);
         }
+        // The widgets travel as the text their WriteToStream writes: a UserControl cannot be serialized.
         public byte[] toArray()
         {
-            BinaryFormatter bf = new BinaryFormatter();
             using (var ms = new MemoryStream())
             {
-                bf.Serialize(ms, this);
+                using (var sw = new StreamWriter(ms, Encoding.UTF8))
+                    foreach (ViewElement el in list) el.WriteToStream(sw);
                 return ms.ToArray();
             }
         }
         public static LeonisCopyPaste fromArray(byte[] arr)
         {
-            // convert the byte array back to a stream
-            MemoryStream ms = new MemoryStream();
-            BinaryFormatter bf = new BinaryFormatter();
-            ms.Write(arr, 0, arr.Length);
-            ms.Seek(0, SeekOrigin.Begin);
-            // construct the new object
-            return (LeonisCopyPaste)bf.Deserialize(ms);
+            var panel = new DisplayPanel();
+            using (var sr = new StreamReader(new MemoryStream(arr), Encoding.UTF8))
+                return new LeonisCopyPaste(ProjectFile.ReadSections(sr).Select(s => ProjectFile.ReadWidget(s, panel)).ToList());
         }
     }
 }

@@ -6,9 +6,12 @@
  */
 using System;
 using System.Drawing;
+using System.IO;
 using System.IO.Ports;
+using System.Text;
 using System.Windows.Forms;
 using DownloadTool.Properties;
+using Utils;
 
 namespace DownloadTool
 {
@@ -44,6 +47,9 @@ namespace DownloadTool
         private readonly NumericUpDown edSlaveAdr = new NumericUpDown { Name = "edSlaveAdr", Minimum = 0, Maximum = 247 };
         private readonly CheckBox cbBroadcast = new CheckBox { Name = "cbBroadcast", Text = Resources.cbBroadcast, AutoSize = true };
 
+        private readonly ToolStripComboBox cbScreens = new ToolStripComboBox { Name = "cbScreens", DropDownStyle = ComboBoxStyle.DropDownList };
+        private string projectFileName = null;
+
         /// <summary>The logic scheme's host, or null where WPF is absent.</summary>
         public Control SchemeHost { get; private set; }
 
@@ -64,6 +70,8 @@ namespace DownloadTool
             split.Panel2.Controls.Add(CreateConnectionSettings());
             Controls.Add(split);
             Controls.Add(status);
+            Controls.Add(CreateMenu());
+            tabScreen.Controls.Add(CreateScreenToolbar());
             split.SplitterDistance = Math.Max(100, ClientSize.Width - 360);
 
             IList = new IconList { Dock = DockStyle.Fill };
@@ -71,7 +79,7 @@ namespace DownloadTool
             tabIcons.Controls.Add(IList);
 
             Device3.Screens.Clear();
-            MainDevice = new Device3 { Location = new Point(8, 8) };
+            MainDevice = new Device3 { Location = new Point(8, 36) };
             MainDevice.propertyGrid = propertyGrid;
             tabScreen.Controls.Add(MainDevice);
             MainDevice.Init();
@@ -87,6 +95,8 @@ namespace DownloadTool
             }
 
             LoadConnectionSettings();
+            MainDevice.DisplayPanel.SelectScreen();
+            UpdateScreenList();
             MainVar.SetChanged(false);
             Device_UpdateUsedIconsStorageInfo();
         }
@@ -114,6 +124,7 @@ namespace DownloadTool
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
+            if (!AskToSaveChanges()) e.Cancel = true;
             base.OnFormClosing(e);
             if (e.Cancel) return;
             StoreConnectionSettings();
@@ -141,6 +152,225 @@ namespace DownloadTool
         {
             return rbTcp.Checked;
         }
+
+        #region Screen designer
+        private MenuStrip CreateMenu()
+        {
+            var menu = new MenuStrip { Name = "mainMenu" };
+            var file = new ToolStripMenuItem("File");
+            file.DropDownItems.Add(Resources.btNew, null, (s, e) => NewProject());
+            file.DropDownItems.Add(Resources.btLoad, null, (s, e) => OpenProject());
+            file.DropDownItems.Add(Resources.btSave, null, (s, e) => SaveProject(false));
+            file.DropDownItems.Add("Save as...", null, (s, e) => SaveProject(true));
+            file.DropDownItems.Add(new ToolStripSeparator());
+            file.DropDownItems.Add("Exit", null, (s, e) => Close());
+            menu.Items.Add(file);
+            MainMenuStrip = menu;
+            return menu;
+        }
+
+        private ToolStrip CreateScreenToolbar()
+        {
+            var bar = new ToolStrip { Name = "screenToolbar", Dock = DockStyle.Top };
+            var add = new ToolStripDropDownButton("Add");
+            add.DropDownItems.Add(Resources.mnAddText, null, (s, e) => AddWidget(WidgetType.Text));
+            add.DropDownItems.Add(Resources.mnAddButon, null, (s, e) => AddWidget(WidgetType.Button));
+            add.DropDownItems.Add(Resources.mnAddButtonArray, null, (s, e) => AddWidget(WidgetType.ButtonArray));
+            add.DropDownItems.Add(Resources.mnAddIcon, null, (s, e) => AddWidget(WidgetType.Icon));
+            add.DropDownItems.Add(Resources.mnAddBar, null, (s, e) => AddWidget(WidgetType.Bar));
+            add.DropDownItems.Add(Resources.mnAddSlider, null, (s, e) => AddWidget(WidgetType.Slider));
+            add.DropDownItems.Add(Resources.mnAddSwitch, null, (s, e) => AddWidget(WidgetType.Switch));
+            add.DropDownItems.Add(Resources.mnAddInput, null, (s, e) => AddWidget(WidgetType.Input));
+            add.DropDownItems.Add(Resources.mnAddImageButton, null, (s, e) => AddWidget(WidgetType.ImageButton));
+            bar.Items.Add(add);
+            bar.Items.Add(Resources.mnDeleteSelected, null, (s, e) => DeleteSelectedWidgets());
+            bar.Items.Add(Resources.mnMoveForeground, null, (s, e) => Device3.Current.DisplayPanel.MoveSelectedToFront());
+            bar.Items.Add(Resources.mnMoveBackground, null, (s, e) => Device3.Current.DisplayPanel.MoveSelectedToBack());
+            bar.Items.Add(Resources.mnCopySelected, null, (s, e) => Device3.Current.DisplayPanel.CopySelected());
+            bar.Items.Add(Resources.mnCutSelected, null, (s, e) => Device3.Current.DisplayPanel.CutSelected());
+            bar.Items.Add(Resources.mnPasteSelected, null, (s, e) => Device3.Current.DisplayPanel.Paste());
+            bar.Items.Add(new ToolStripSeparator());
+            cbScreens.SelectedIndexChanged += (s, e) =>
+            {
+                if (cbScreens.SelectedIndex >= 0 && cbScreens.SelectedIndex < Device3.Screens.Count && Device3.Screens[cbScreens.SelectedIndex] != Device3.Current)
+                    ShowScreen(cbScreens.SelectedIndex);
+            };
+            bar.Items.Add(cbScreens);
+            bar.Items.Add(new ToolStripButton("+") { ToolTipText = Resources.btAddScreenTt, Name = "btAddScreen" });
+            bar.Items[bar.Items.Count - 1].Click += (s, e) => AddAuxScreen();
+            bar.Items.Add(new ToolStripButton("-") { ToolTipText = Resources.btDelScreenTt, Name = "btDelScreen" });
+            bar.Items[bar.Items.Count - 1].Click += (s, e) => DeleteCurrentScreen(true);
+            bar.Items.Add(Resources.mnCopyScreen, null, (s, e) => CopyCurrentScreen());
+            bar.Items.Add(Resources.mnPasteScreen, null, (s, e) => PasteScreen());
+            return bar;
+        }
+
+        private void UpdateScreenList()
+        {
+            cbScreens.Items.Clear();
+            for (int i = 0; i < Device3.Screens.Count; i++)
+                cbScreens.Items.Add(i == 0 ? Resources.lMainScreen : Resources.lAuxScreen + " " + i);
+            cbScreens.SelectedIndex = Device3.Screens.IndexOf(Device3.Current);
+        }
+
+        public ViewElement AddWidget(WidgetType type)
+        {
+            return Device3.Current.DisplayPanel.AddNewWidget(type);
+        }
+
+        public void DeleteSelectedWidgets()
+        {
+            Device3.Current.DisplayPanel.DeleteSelected();
+        }
+
+        public void ShowScreen(int index)
+        {
+            Device3.Screens[index].ShowScreen();
+            Device3.Screens[index].DisplayPanel.SelectScreen();
+            UpdateScreenList();
+        }
+
+        /// <summary>Adds an auxiliary screen, up to MainVar.MAX_SCREEN_CNT screens.</summary>
+        public Device3 AddAuxScreen()
+        {
+            if (MainDevice.AuxScreenCount + 1 >= MainVar.MAX_SCREEN_CNT) return null;
+            var screen = new Device3();
+            screen.SetTheme(Config.Instance.DeviceTheme);
+            screen.propertyGrid = propertyGrid;
+            MainDevice.AddScreen(screen);
+            screen.DisplayPanel.SelectScreen();
+            UpdateScreenList();
+            MainVar.SetChanged(true);
+            return screen;
+        }
+
+        public void DeleteCurrentScreen(bool ask)
+        {
+            Device3 screen = Device3.Current;
+            if (screen == MainDevice) return;
+            if (ask && MsgBox.Show(this, Resources.qDelAuxScreen, Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+            MainDevice.DeleteScreen(screen);
+            MainDevice.DisplayPanel.SelectScreen();
+            UpdateScreenList();
+        }
+
+        public void CopyCurrentScreen()
+        {
+            MainVar.CopyDevice = Device3.Current;
+            Clipboard.SetData(MainVar.LeonisClipboardScreen, Device3.Screens.IndexOf(MainVar.CopyDevice));
+        }
+
+        /// <summary>Replaces the current screen's content with a copy of the copied screen.</summary>
+        public void PasteScreen()
+        {
+            Device3 target = Device3.Current;
+            if (MainVar.CopyDevice == null || MainVar.CopyDevice == target || !Device3.Screens.Contains(MainVar.CopyDevice)) return;
+            target.DisplayPanel.CopyFrom(MainVar.CopyDevice.DisplayPanel);
+            target.DisplayPanel.SelectScreen();
+        }
+
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            bool designing = tabs.SelectedTab == tabScreen && !propertyGrid.ContainsFocus;
+            if (designing && Device3.Current != null)
+            {
+                DisplayPanel panel = Device3.Current.DisplayPanel;
+                switch (keyData)
+                {
+                    case Keys.Delete: panel.DeleteSelected(); return true;
+                    case Keys.Control | Keys.C: panel.CopySelected(); return true;
+                    case Keys.Control | Keys.X: panel.CutSelected(); return true;
+                    case Keys.Control | Keys.V: panel.Paste(); return true;
+                }
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        /// <summary>Asks about unsaved changes; false when the user cancels.</summary>
+        private bool AskToSaveChanges()
+        {
+            if (MainDevice == null || !MainDevice.Changed) return true;
+            DialogResult r = MsgBox.Show(this, Resources.msgStoreChanges, Text, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+            if (r == DialogResult.Cancel) return false;
+            return r == DialogResult.No || SaveProject(false);
+        }
+
+        public void NewProject()
+        {
+            if (!AskToSaveChanges()) return;
+            ClearProject();
+        }
+
+        private void ClearProject()
+        {
+            MainDevice.Clear();
+            projectFileName = null;
+            MainDevice.DisplayPanel.SelectScreen();
+            UpdateScreenList();
+            MainVar.SetChanged(false);
+        }
+
+        private void OpenProject()
+        {
+            if (!AskToSaveChanges()) return;
+            using (var dlg = new OpenFileDialog { Filter = Resources.cConfigFiles + " (*.lcfg)|*.lcfg|" + Resources.cAllFiles + " (*.*)|*.*", InitialDirectory = Config.Instance.CfgDir })
+                if (dlg.ShowDialog(this) == DialogResult.OK) LoadProject(dlg.FileName);
+        }
+
+        /// <summary>Replaces the project with the one in the file.</summary>
+        public bool LoadProject(string fileName)
+        {
+            try
+            {
+                ClearProject();
+                using (var sr = new StreamReader(fileName, Encoding.UTF8))
+                    ProjectFile.Read(sr);
+                projectFileName = fileName;
+                Config.Instance.CfgDir = Path.GetDirectoryName(Path.GetFullPath(fileName));
+                MainDevice.DisplayPanel.SelectScreen();
+                UpdateScreenList();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MsgBox.Show(this, Resources.msgLoadErr + ": " + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
+        private bool SaveProject(bool askName)
+        {
+            string fileName = projectFileName;
+            if (askName || fileName == null)
+            {
+                using (var dlg = new SaveFileDialog { Filter = Resources.cConfigFiles + " (*.lcfg)|*.lcfg", InitialDirectory = Config.Instance.CfgDir })
+                {
+                    if (dlg.ShowDialog(this) != DialogResult.OK) return false;
+                    fileName = dlg.FileName;
+                }
+            }
+            return SaveProject(fileName);
+        }
+
+        /// <summary>Writes the project into the file.</summary>
+        public bool SaveProject(string fileName)
+        {
+            try
+            {
+                using (var sw = new StreamWriter(fileName, false, Encoding.UTF8))
+                    ProjectFile.Write(sw);
+                projectFileName = fileName;
+                Config.Instance.CfgDir = Path.GetDirectoryName(Path.GetFullPath(fileName));
+                MainVar.SetChanged(false);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MsgBox.Show(this, Resources.msgSaveErr + ": " + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+        #endregion
 
         #region Connection settings
         private static readonly string[] Baudrates = { "230400", "115200", "57600", "38400", "19200", "9600", "4800", "2400", "1200", "600", "300", "100" };

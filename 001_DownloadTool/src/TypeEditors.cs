@@ -429,7 +429,7 @@ namespace DownloadTool
 
                     bx.Height = 300;
                     edSvc.DropDownControl(bx);
-                    return bx.SelectedItem == null ? value : (UInt16)bx.SelectedIndex;
+                    return bx.SelectedItem == null ? value : (Utils.eUserVarId)bx.SelectedIndex;
                 }//if (edSvc != null)
                 else
                     return value;

@@ -237,6 +237,10 @@ namespace DownloadTool
             VerticalMode = barEl.VerticalMode;
             BackColor = barEl.BackColor;
             IndicatorColor = barEl.IndicatorColor;
+            BarType = barEl.BarType;
+            MinValue = barEl.MinValue;
+            MaxValue = barEl.MaxValue;
+            StepSize = barEl.StepSize;
 
             LoadMode = false;
         }

@@ -218,21 +218,21 @@ namespace DownloadTool
             }
         }
 
-        [Category("Element"), LDisplayName("pMinValue"), LDescription("pMinValueDescr")]
+        [Category("Element"), ReadOnly(false), LDisplayName("pMinValue"), LDescription("pMinValueDescr")]
         public short MinValue
         {
             get { return _min; }
             set { _min = value; setRange(); }
         }
 
-        [Category("Element"),LDisplayName("pMaxValue"), LDescription("pMaxValueDescr")]
+        [Category("Element"), ReadOnly(false),LDisplayName("pMaxValue"), LDescription("pMaxValueDescr")]
         public short MaxValue
         {
             get { return _max; }
             set { _max = value; setRange(); }
         }
 
-        [Category("Element"), LDisplayName("pStepSize"), LDescription("pStepSizeDescr"), Browsable(false)]
+        [Category("Element"), ReadOnly(false), LDisplayName("pStepSize"), LDescription("pStepSizeDescr"), Browsable(false)]
         public ushort StepSize
         {
             get { return _step; }
@@ -241,7 +241,7 @@ namespace DownloadTool
 
         private void setRange() { if (Parent != null) LVGL.SetRange(widjetID, MinValue, MaxValue, StepSize); }
 
-        [Category("Element"), LDisplayName("pUserVarID"), LDescription("pUserVarIDDescr"), Editor(typeof(UserVarIDEditor), typeof(UITypeEditor)), TypeConverter(typeof(UserVarIDConverter))]
+        [Category("Element"), ReadOnly(false), LDisplayName("pUserVarID"), LDescription("pUserVarIDDescr"), Editor(typeof(UserVarIDEditor), typeof(UITypeEditor)), TypeConverter(typeof(UserVarIDConverter))]
         public override eUserVarId UserVariableID { get; set; }
 
         public override bool WriteToStream(System.IO.StreamWriter f)

@@ -206,6 +206,18 @@ namespace DownloadTool
             if (handler != null) handler(this, e);
         }
 
+        protected override void OnClick(EventArgs e)
+        {
+            base.OnClick(e);
+            OnElementClicked(e);
+        }
+
+        protected override void OnDoubleClick(EventArgs e)
+        {
+            base.OnDoubleClick(e);
+            OnElementDoubleClicked(e);
+        }
+
         public virtual void UpdateLVGLObject()
         {
         }

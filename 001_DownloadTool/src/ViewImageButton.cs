@@ -27,7 +27,7 @@ namespace DownloadTool
         public override void UpdateLVGLObject()
         {
             if (Parent == null) return;
-            LVGL.ChangeBgColor(widjetID, BackColor);
+            LVGL.ChangeBgColor(widjetID, ButtonColor);
             LVGL.ChangeObjectSize(widjetID, Width, Height);
         }
 
@@ -118,7 +118,7 @@ namespace DownloadTool
             if (withName) Name = fromEl.Name;
             PositionX = el.PositionX; PositionY = el.PositionY;
             MaxValue = el.MaxValue; MinValue = el.MinValue; StepSize = el.StepSize;
-            BackColor = el.BackColor;
+            ButtonColor = el.ButtonColor;
             UserVariableID = el.UserVariableID;
             Width = el.Width; Height = el.Height;
             LoadMode = false;

@@ -383,6 +383,7 @@ namespace DownloadTool
             BackColor = jedi.BackColor;
             BorderColor = jedi.BorderColor;
             BorderPadding = jedi.BorderPadding;
+            HiddenValueMode = jedi.HiddenValueMode;
 
 
             LoadMode = false;

@@ -960,7 +960,7 @@ namespace DownloadTool
                             val = Convert.ToInt16(val);
                         else
                         if (DataFormat == eUserVarDataFormat.UNSIGNED_16)
-                            val = Convert.ToUInt16(val);
+                            val = unchecked((UInt16)(Int16)val);
 
                         string tx = "";
                         float val2 = Convert.ToSingle(val) / (int)Divider;

@@ -18,14 +18,14 @@ namespace DownloadTool
     [TypeConverter(typeof(ScreenPropertiesConverter))]
     public class DisplayPanel : UserControl
     {
-        /// <summary>The property grid shows only the screen's own properties.</summary>
+        /// <summary>The property grid shows the screen's own properties, whatever its filter.</summary>
         private class ScreenPropertiesConverter : TypeConverter
         {
             public override bool GetPropertiesSupported(ITypeDescriptorContext context) { return true; }
 
             public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
             {
-                return new PropertyDescriptorCollection(TypeDescriptor.GetProperties(value, attributes).Cast<PropertyDescriptor>()
+                return new PropertyDescriptorCollection(TypeDescriptor.GetProperties(value).Cast<PropertyDescriptor>()
                     .Where(p => p.ComponentType == typeof(DisplayPanel) && p.IsBrowsable).ToArray());
             }
         }

@@ -28,7 +28,8 @@ namespace DownloadTool
         public bool emulateMode = false;
 
         private readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
-        private readonly TabPage tabScreen = new TabPage(Resources.tsScreen) { Name = "tabScreen", AutoScroll = true };
+        private readonly TabPage tabScreen = new TabPage(Resources.tsScreen) { Name = "tabScreen" };
+        private readonly Panel screenHost = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
         private readonly TabPage tabScheme = new TabPage(Resources.tsScheme) { Name = "tabScheme" };
         private readonly TabPage tabIcons = new TabPage(Resources.tsIcons) { Name = "tabIcons" };
         private readonly PropertyGrid propertyGrid = new PropertyGrid { Dock = DockStyle.Fill };
@@ -71,6 +72,7 @@ namespace DownloadTool
             Controls.Add(split);
             Controls.Add(status);
             Controls.Add(CreateMenu());
+            tabScreen.Controls.Add(screenHost);
             tabScreen.Controls.Add(CreateScreenToolbar());
             split.SplitterDistance = Math.Max(100, ClientSize.Width - 360);
 
@@ -79,9 +81,9 @@ namespace DownloadTool
             tabIcons.Controls.Add(IList);
 
             Device3.Screens.Clear();
-            MainDevice = new Device3 { Location = new Point(8, 36) };
+            MainDevice = new Device3 { Location = new Point(8, 8) };
             MainDevice.propertyGrid = propertyGrid;
-            tabScreen.Controls.Add(MainDevice);
+            screenHost.Controls.Add(MainDevice);
             MainDevice.Init();
             MainDevice.SetTheme(Config.Instance.DeviceTheme);
 
@@ -171,7 +173,7 @@ namespace DownloadTool
 
         private ToolStrip CreateScreenToolbar()
         {
-            var bar = new ToolStrip { Name = "screenToolbar", Dock = DockStyle.Top };
+            var bar = new ToolStrip { Name = "screenToolbar", Dock = DockStyle.Top, LayoutStyle = ToolStripLayoutStyle.Flow };
             var add = new ToolStripDropDownButton("Add");
             add.DropDownItems.Add(Resources.mnAddText, null, (s, e) => AddWidget(WidgetType.Text));
             add.DropDownItems.Add(Resources.mnAddButon, null, (s, e) => AddWidget(WidgetType.Button));

@@ -1,10 +1,12 @@
 /*
  * Property-grid helpers that TypeEditors.cs and PropNameTypeConverter.cs use: the converter that
  * shows a user variable as "User_Var_{n+1}_HR{n}", the value/description pair of
- * EnumTypeConverter, and a property descriptor with another display name.
+ * EnumTypeConverter, a property descriptor with another display name, and the converter that
+ * shows a widget's own properties (category MainVar.cCategory) without those of its control.
  */
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Globalization;
 using Utils;
 
@@ -36,6 +38,17 @@ namespace DownloadTool
                     return (eUserVarId)n;
             }
             return base.ConvertFrom(context, culture, value);
+        }
+    }
+
+    public class ElementPropertiesConverter : TypeConverter
+    {
+        public override bool GetPropertiesSupported(ITypeDescriptorContext context) { return true; }
+
+        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
+        {
+            return new PropertyDescriptorCollection(TypeDescriptor.GetProperties(value, attributes).Cast<PropertyDescriptor>()
+                .Where(p => p.Category == MainVar.cCategory).ToArray());
         }
     }
 

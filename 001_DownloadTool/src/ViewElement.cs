@@ -13,7 +13,7 @@ using Utils;
 
 namespace DownloadTool
 {
-    [Serializable]
+    [Serializable, TypeConverter(typeof(ElementPropertiesConverter))]
     public class ViewElement : UserControl
     {
         public Int32 widjetID=0;

@@ -16,10 +16,10 @@ namespace DownloadTool
         /// </summary>
         /// <param name="cfg">Конфигурация интерфейса.</param>
         /// <param name="dev">Устройство.</param>
-        /// <param name="logicScheme">Схема реализации логики UI.</param>
+        /// <param name="logicScheme">Схема реализации логики UI (not used; typed object so that the loader runs where WPF is absent).</param>
         /// <param name="err">Строка ошибки.</param>
         /// <returns>Результат загрузки конфигурации.</returns>
-        public static bool LoadBinaryUIConfig(ushort[] cfg, Device3 dev, UserControlLogicScheme logicScheme, out string err)
+        public static bool LoadBinaryUIConfig(ushort[] cfg, Device3 dev, object logicScheme, out string err)
         {
             if (cfg == null)
             {
@@ -1232,6 +1232,12 @@ namespace DownloadTool
                                     {
                                         case Utils.PropertyType.PROPERTY_TYPE_RESERVED:
                                         {
+                                            break;
+                                        }
+
+                                        case Utils.PropertyType.PROPERTY_TYPE_BACK_COLOR_RGB565:
+                                        {
+                                            imageButton.ButtonColor = p.Value;
                                             break;
                                         }
                                     }

@@ -178,7 +178,7 @@ namespace DownloadTool
                 case Utils.PropertyType.PROPERTY_TYPE_SCREEN_STRING_97:
                 case Utils.PropertyType.PROPERTY_TYPE_SCREEN_STRING_98:
                 case Utils.PropertyType.PROPERTY_TYPE_SCREEN_STRING_99:
-                    value = Common.DeserializeParameter(eParameterType.System_String, data, start);
+                    value = Common.DeserializeParameter(eParameterType.System_String, data, start + 1);
                     start += (num + 1);
                     break;
 

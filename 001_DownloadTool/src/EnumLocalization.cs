@@ -261,6 +261,27 @@ namespace DownloadTool
         public static String ColorToHex(Color c) => String.Format("0x{0:X2}{1:X2}{2:X2}", c.R, c.G, c.B);
 
         #region Color converting
+        private static bool? rgb565Drawable = null;
+
+        /// <summary>
+        /// A bitmap to draw an RGB565 image into. libgdiplus (Mono) cannot draw into a 16-bit
+        /// RGB565 bitmap; there it is 24-bit, the format in which libgdiplus saves RGB565 bitmaps.
+        /// </summary>
+        public static Bitmap NewRgb565Bitmap(int width, int height)
+        {
+            if (rgb565Drawable == null)
+            {
+                try
+                {
+                    using (var test = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format16bppRgb565))
+                    using (Graphics.FromImage(test)) { }
+                    rgb565Drawable = true;
+                }
+                catch { rgb565Drawable = false; }
+            }
+            return new Bitmap(width, height, rgb565Drawable.Value ? System.Drawing.Imaging.PixelFormat.Format16bppRgb565 : System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+        }
+
         public static UInt16 Color_to_RGB565(Color color)
         {
             if (color == Color.Transparent) return 4;

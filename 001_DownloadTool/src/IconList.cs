@@ -406,7 +406,7 @@ namespace DownloadTool
                         {
                             //Создаем копию
                             var orig = new Bitmap(it.Image);
-                            var newImg = new Bitmap(orig.Width, orig.Height, PixelFormat.Format16bppRgb565);
+                            var newImg = MainVar.NewRgb565Bitmap(orig.Width, orig.Height);
                             using (var gfx = Graphics.FromImage(newImg))
                             {
                                 gfx.DrawImage(orig, new Rectangle(0, 0, newImg.Width, newImg.Height));

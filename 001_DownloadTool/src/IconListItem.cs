@@ -49,7 +49,7 @@ namespace DownloadTool
         /// </summary>
         private void CalcIconSize(Bitmap bm)
         {
-            Bitmap bm1 = new System.Drawing.Bitmap(pic.Image.Width, pic.Image.Height, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
+            Bitmap bm1 = MainVar.NewRgb565Bitmap(pic.Image.Width, pic.Image.Height);
             using (System.Drawing.Graphics gphs = System.Drawing.Graphics.FromImage(bm1))
                 gphs.DrawImage(bm, new System.Drawing.Rectangle(0, 0, bm1.Width, bm1.Height));
             string szTempFile = Path.GetTempFileName();
@@ -75,7 +75,7 @@ namespace DownloadTool
                 // Copied because pic.Image is replaced below; this copy stays the source for the
                 // size estimate.
                 Bitmap loadedBitmap = new Bitmap(pic.Image);
-                Bitmap bm = new System.Drawing.Bitmap(pic.Image.Width, pic.Image.Height, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
+                Bitmap bm = MainVar.NewRgb565Bitmap(pic.Image.Width, pic.Image.Height);
                 using (System.Drawing.Graphics gphs = System.Drawing.Graphics.FromImage(bm))
                     gphs.DrawImage(loadedBitmap, new System.Drawing.Rectangle(0, 0, bm.Width, bm.Height));
 
@@ -134,7 +134,7 @@ namespace DownloadTool
                 Id = id;
                 pic.Load(fName);
                 Bitmap bm = new Bitmap(pic.Image);
-                Bitmap newBitmap = new System.Drawing.Bitmap(pic.Image.Width, pic.Image.Height, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
+                Bitmap newBitmap = MainVar.NewRgb565Bitmap(pic.Image.Width, pic.Image.Height);
                 using (Graphics gr = Graphics.FromImage(newBitmap))
                 {
                     gr.Clear(backColor);

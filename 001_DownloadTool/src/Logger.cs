@@ -7,6 +7,8 @@
 using System;
 using System.Runtime.InteropServices;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 
 namespace DownloadTool
 {
@@ -15,8 +17,22 @@ namespace DownloadTool
         public static int WM_CH_VERS = 3005;
         public static int WM_REFRESH_PROPGRID = 3006;
 
-        [DllImport("user32.dll")]
-        public extern static IntPtr SendMessage(IntPtr hWnd, int Msg, int wParam, int lParam);
+        [DllImport("user32.dll", EntryPoint = "SendMessage")]
+        private extern static IntPtr SendMessageWin32(IntPtr hWnd, int Msg, int wParam, int lParam);
+
+        /// <summary>
+        /// Where user32 is absent (Mono on Linux) the message goes straight to the window's WndProc.
+        /// </summary>
+        public static IntPtr SendMessage(IntPtr hWnd, int Msg, int wParam, int lParam)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                return SendMessageWin32(hWnd, Msg, wParam, lParam);
+            Control window = Control.FromHandle(hWnd);
+            if (window == null) return IntPtr.Zero;
+            object[] args = { Message.Create(hWnd, Msg, (IntPtr)wParam, (IntPtr)lParam) };
+            typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, args);
+            return ((Message)args[0]).Result;
+        }
 
         public static void toLog(string message)
         {

@@ -142,7 +142,7 @@ namespace DownloadTool
                     else
                     {
                         Bitmap imgSource = new Bitmap(_image);
-                        Bitmap imgTarget = new Bitmap(imgSource.Width, imgSource.Height, PixelFormat.Format16bppRgb565);
+                        Bitmap imgTarget = MainVar.NewRgb565Bitmap(imgSource.Width, imgSource.Height);
                         using (var gr = Graphics.FromImage(imgTarget))
                         {
                             gr.DrawImage(imgSource, new Rectangle(0, 0, imgTarget.Width, imgTarget.Height));

@@ -129,7 +129,7 @@ namespace DownloadTool.Forms
 				}
 			}
 
-			var converted = new Bitmap(tm.Width, tm.Height, PixelFormat.Format16bppRgb565);
+			var converted = MainVar.NewRgb565Bitmap(tm.Width, tm.Height);
 
 			using (Graphics gr = Graphics.FromImage(converted)) {
 				gr.DrawImage(tm, new Rectangle(0, 0, converted.Width, converted.Height));
@@ -158,7 +158,7 @@ namespace DownloadTool.Forms
 
 		public Bitmap RemoveTransparency(Bitmap src)
 		{
-			var output = new Bitmap(src.Size.Width, src.Size.Height, PixelFormat.Format16bppRgb565);
+			var output = MainVar.NewRgb565Bitmap(src.Size.Width, src.Size.Height);
 			var g = Graphics.FromImage(output);
 			g.Clear(BackgroundColor); //Use the background color as the color for the transparent pixels
 			g.CompositingMode = CompositingMode.SourceOver;

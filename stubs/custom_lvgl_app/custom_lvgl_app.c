@@ -4,7 +4,8 @@
  * colours and texts, and on LVGL_Flush paints them into the 320x480 RGB565 frame (background,
  * border, indicator part, and each character of a text as a small block in the text colour).
  * Text sizes are estimated from the character count and the font size; CustomFormat formats
- * one number with the printf conversion found in the format.
+ * one number with the printf conversion found in the format. An icon is drawn from the BMP file
+ * (16, 24 or 32 bits a pixel, uncompressed or 16-bit bit fields) that LVGL_SetIconFromFile names.
  * Built by the project's build as libcustom_lvgl_app.so beside DownloadTool.exe.
  */
 #include <stdint.h>
@@ -24,6 +25,8 @@ typedef struct {
     uint16_t bg, text_color, part_color, border_color;
     int font, align, state, vertical, min, max, step, shadow, padding;
     char text[256];
+    uint16_t *image;            /* icon pixels, RGB565 */
+    int image_w, image_h;
 } obj_t;
 
 static obj_t objs[MAX_OBJ];
@@ -32,6 +35,13 @@ static int count = 0;
 static int next_id = 1;
 static uint16_t screen_bg = 0xFFFF;
 static flush_cb callback = NULL;
+
+static void drop_image(obj_t *o)
+{
+    free(o->image);
+    o->image = NULL;
+    o->image_w = o->image_h = 0;
+}
 
 static obj_t *find(int id)
 {
@@ -108,6 +118,12 @@ void LVGL_Flush(uint8_t *buf)
             if (o->vertical) fill(fb, o->x, o->y + o->h - len, o->w, len, o->part_color);
             else fill(fb, o->x, o->y, len, o->h, o->part_color);
         }
+        for (int j = 0; o->image && j < o->image_h && j < o->h; j++)
+            for (int i = 0; i < o->image_w && i < o->w; i++)
+            {
+                int x = o->x + i, y = o->y + j;
+                if (x >= 0 && x < W && y >= 0 && y < H) fb[y * W + x] = o->image[j * o->image_w + i];
+            }
         if (o->border_color != TRANSPARENT) frame(fb, o->x, o->y, o->w, o->h, o->border_color);
         text(fb, o);
     }
@@ -141,13 +157,14 @@ void LVGL_DeleteObject(int id)
     int i = slot_of(id);
     if (i < 0) return;
     objs[order[i]].used = 0;
+    drop_image(&objs[order[i]]);
     memmove(&order[i], &order[i + 1], (count - i - 1) * sizeof(int));
     count--;
 }
 
 void LVGL_ClearScreen(void)
 {
-    for (int i = 0; i < count; i++) objs[order[i]].used = 0;
+    for (int i = 0; i < count; i++) { objs[order[i]].used = 0; drop_image(&objs[order[i]]); }
     count = 0;
 }
 
@@ -204,11 +221,58 @@ void LVGL_ChangeObjectPartColor(int id, uint16_t color, int part)
 
 void LVGL_ChangeObjectBorderColor(int id, uint16_t color, int part) { (void)part; obj_t *o = find(id); if (o) o->border_color = color; }
 
-/* An icon shows as a framed area; the file name is kept as its text-less placeholder. */
+static uint32_t le(const uint8_t *p, int n)
+{
+    uint32_t v = 0;
+    for (int i = n - 1; i >= 0; i--) v = (v << 8) | p[i];
+    return v;
+}
+
+/* Loads the BMP named after the drive prefix ("A:") into the object's RGB565 pixels. */
 void LVGL_SetIconFromFile(int id, const char *file)
 {
     obj_t *o = find(id);
-    if (o && file) o->border_color = 0x8410;
+    if (!o || !file) return;
+    drop_image(o);
+    const char *path = strchr(file, ':') ? strchr(file, ':') + 1 : file;
+    FILE *f = fopen(path, "rb");
+    if (!f) return;
+    fseek(f, 0, SEEK_END);
+    long size = ftell(f);
+    fseek(f, 0, SEEK_SET);
+    uint8_t *d = malloc(size);
+    if (fread(d, 1, size, f) != (size_t)size || size < 54 || d[0] != 'B' || d[1] != 'M') { fclose(f); free(d); return; }
+    fclose(f);
+    uint32_t off = le(d + 10, 4), compression = le(d + 30, 4);
+    int w = (int)le(d + 18, 4), h = (int)(int32_t)le(d + 22, 4), bpp = (int)le(d + 28, 2);
+    int top_down = h < 0;
+    if (top_down) h = -h;
+    int stride = ((w * bpp + 31) / 32) * 4;
+    int rgb565 = bpp == 16 && compression == 3 && le(d + 54, 4) == 0xF800;
+    if (w <= 0 || h <= 0 || w > W || h > H || (bpp != 16 && bpp != 24 && bpp != 32) || off + (long)stride * h > size) { free(d); return; }
+    o->image = malloc(w * h * sizeof(uint16_t));
+    o->image_w = w;
+    o->image_h = h;
+    for (int y = 0; y < h; y++)
+    {
+        const uint8_t *row = d + off + (long)stride * (top_down ? y : h - 1 - y);
+        for (int x = 0; x < w; x++)
+        {
+            uint16_t c;
+            if (bpp == 16)
+            {
+                uint16_t v = (uint16_t)le(row + 2 * x, 2);
+                c = rgb565 ? v : (uint16_t)(((v & 0x7C00) << 1) | ((v & 0x03E0) << 1) | (v & 0x1F));
+            }
+            else
+            {
+                const uint8_t *p = row + x * (bpp / 8);
+                c = (uint16_t)(((p[2] >> 3) << 11) | ((p[1] >> 2) << 5) | (p[0] >> 3));
+            }
+            o->image[y * w + x] = c;
+        }
+    }
+    free(d);
 }
 
 void LVGL_SetRange(int id, int min, int max, int step) { obj_t *o = find(id); if (o) { o->min = min; o->max = max; o->step = step; } }

@@ -36,5 +36,12 @@ namespace DownloadTool
         /// <param name="add">The add to end text.</param>
         public LDescriptionAttribute(string key, string add)
             : base(Localize(key) + add) { }
+
+        /// <summary>
+        /// The flag tells whether the property's category is localized; the description is looked
+        /// up by its key either way.
+        /// </summary>
+        public LDescriptionAttribute(string key, bool categoryLocalized)
+            : base(Localize(key)) { }
     }
 }

@@ -28,6 +28,12 @@ namespace DownloadTool
             : base(Localize(key)) { }
         public LDisplayNameAttribute(string key, string add)
             : base(Localize(key) + add) { }
+        /// <summary>
+        /// The flag tells whether the property's category is localized; the name is looked up by
+        /// its key either way.
+        /// </summary>
+        public LDisplayNameAttribute(string key, bool categoryLocalized)
+            : base(Localize(key)) { }
         public LDisplayNameAttribute(string key, string add, string suffixName)
             : base(Localize(key) + add + MainVar.GetUserSuffix(suffixName)) { }
     }

@@ -5,12 +5,14 @@
  * from Config, and a status strip with the used UI-config and icons storage.
  */
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.IO.Ports;
 using System.Text;
 using System.Windows.Forms;
 using DownloadTool.Properties;
+using NetworkModel;
 using Utils;
 
 namespace DownloadTool
@@ -51,8 +53,19 @@ namespace DownloadTool
         private readonly ToolStripComboBox cbScreens = new ToolStripComboBox { Name = "cbScreens", DropDownStyle = ComboBoxStyle.DropDownList };
         private string projectFileName = null;
 
+        private readonly ToolStripStatusLabel lblUsedLogicStorage = new ToolStripStatusLabel();
+        private MenuStrip mainMenu;
+        private ToolStrip screenToolbar;
+        private readonly Timer timerVisualCfgStatusInfo = new Timer { Interval = 500 };
+
         /// <summary>The logic scheme's host, or null where WPF is absent.</summary>
         public Control SchemeHost { get; private set; }
+
+        /// <summary>The hosted UserControlLogicScheme, typed object so that the window runs where WPF is absent.</summary>
+        private object logicScheme = null;
+
+        private RealTimeDebugViaModbus realTimeDebugViaModbus = null;
+        private RealTimeDebugForSimulation realTimeDebugForSimulation = null;
 
         public MainForm()
         {
@@ -62,7 +75,13 @@ namespace DownloadTool
             StartPosition = FormStartPosition.CenterScreen;
 
             var status = new StatusStrip();
-            status.Items.AddRange(new ToolStripItem[] { lblUsedConfigStorage, lblUsedIconsStorage });
+            status.Items.AddRange(new ToolStripItem[] { lblUsedConfigStorage, lblUsedLogicStorage, lblUsedIconsStorage });
+            timerVisualCfgStatusInfo.Tick += (s, e) =>
+            {
+                timerVisualCfgStatusInfo.Stop();
+                Device_UpdateUsedConfigStorage();
+                MainF_LogicScheme_UpdateUsedConfigStorage();
+            };
 
             var split = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel2 };
             tabs.TabPages.AddRange(new[] { tabScreen, tabScheme, tabIcons });
@@ -71,9 +90,9 @@ namespace DownloadTool
             split.Panel2.Controls.Add(CreateConnectionSettings());
             Controls.Add(split);
             Controls.Add(status);
-            Controls.Add(CreateMenu());
+            Controls.Add(mainMenu = CreateMenu());
             tabScreen.Controls.Add(screenHost);
-            tabScreen.Controls.Add(CreateScreenToolbar());
+            tabScreen.Controls.Add(screenToolbar = CreateScreenToolbar());
             split.SplitterDistance = Math.Max(100, ClientSize.Width - 360);
 
             IList = new IconList { Dock = DockStyle.Fill };
@@ -106,9 +125,11 @@ namespace DownloadTool
         /// <summary>Hosts the logic scheme; throws where WPF cannot be loaded.</summary>
         private void CreateSchemeHost()
         {
-            var host = new System.Windows.Forms.Integration.ElementHost { Dock = DockStyle.Fill };
+            var scheme = new UserControlLogicScheme();
+            var host = new System.Windows.Forms.Integration.ElementHost { Dock = DockStyle.Fill, Child = scheme };
             tabScheme.Controls.Add(host);
             SchemeHost = host;
+            logicScheme = scheme;
         }
 
         protected override void OnHandleCreated(EventArgs e)
@@ -306,6 +327,7 @@ namespace DownloadTool
         private void ClearProject()
         {
             MainDevice.Clear();
+            if (logicScheme != null) ClearLogicSchemes();
             projectFileName = null;
             MainDevice.DisplayPanel.SelectScreen();
             UpdateScreenList();
@@ -326,7 +348,8 @@ namespace DownloadTool
             {
                 ClearProject();
                 using (var sr = new StreamReader(fileName, Encoding.UTF8))
-                    ProjectFile.Read(sr);
+                    if (logicScheme != null) ProjectFile.Read(sr, ReadLogicSchemes);
+                    else ProjectFile.Read(sr);
                 projectFileName = fileName;
                 Config.Instance.CfgDir = Path.GetDirectoryName(Path.GetFullPath(fileName));
                 MainDevice.DisplayPanel.SelectScreen();
@@ -360,7 +383,10 @@ namespace DownloadTool
             try
             {
                 using (var sw = new StreamWriter(fileName, false, Encoding.UTF8))
+                {
                     ProjectFile.Write(sw);
+                    if (logicScheme != null) WriteLogicSchemes(sw);
+                }
                 projectFileName = fileName;
                 Config.Instance.CfgDir = Path.GetDirectoryName(Path.GetFullPath(fileName));
                 MainVar.SetChanged(false);
@@ -371,6 +397,148 @@ namespace DownloadTool
                 MsgBox.Show(this, Resources.msgSaveErr + ": " + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
+        }
+        #endregion
+
+        #region Logic scheme
+        // The methods that name UserControlLogicScheme run only where it was created.
+        private UserControlLogicScheme Scheme { get { return (UserControlLogicScheme)logicScheme; } }
+
+        private ushort[] SerializeLogicSchemes() { return BinaryUIConfig.SerializeLogicSchemes(Scheme); }
+
+        private void WriteLogicSchemes(StreamWriter sw) { Scheme.WriteToStream(sw, "Logic_scheme", -1); }
+
+        private void ReadLogicSchemes(StreamReader sr) { Scheme.ReadFromStream(sr, true); }
+
+        private void ClearLogicSchemes() { Scheme.ClearLogicScheme(); }
+
+        private void SchemeUpdateUsedConfigStorageInfo(int regs) { Scheme.UpdateUsedConfigStorageInfo(regs); }
+
+        private void SchemeUpdateUsedRAMInfo(string s) { Scheme.UpdateUsedRAMInfo(s); }
+
+        private void SchemeUpdateDebugData(ushort[] data) { Scheme.UpdateDebugData(data); }
+
+        private void SchemeUpdateStatusInfo(string s) { Scheme.UpdateStatusInfo(s); }
+
+        private void SchemeWriteToStream(StreamWriter sw, int index) { Scheme.WriteToStream(sw, "Logic_scheme", index); }
+
+        private void SchemeReadFromStream(StreamReader sr) { Scheme.ReadFromStream(sr, false); }
+
+        /// <summary>Sends a real-time debug command over the active link; without one it does nothing.</summary>
+        public void MainF_LogicScheme_RealTimeDebugSendCMD(List<ushort> cmd)
+        {
+            if (realTimeDebugForSimulation != null) realTimeDebugForSimulation.RealTimeDebugSendCMD(cmd);
+            else if (realTimeDebugViaModbus != null) realTimeDebugViaModbus.RealTimeDebugSendCMD(cmd);
+        }
+
+        /// <summary>Shows the size of the schemes' device config.</summary>
+        public void MainF_LogicScheme_UpdateUsedConfigStorage()
+        {
+            if (logicScheme == null) return;
+            ushort[] cfg = SerializeLogicSchemes();
+            SchemeUpdateUsedConfigStorageInfo(cfg.Length);
+            lblUsedLogicStorage.Text = Resources.lUsedConfigStorageInfoText + ": " + (cfg.Length * 2) + " bytes";
+        }
+
+        public void MainF_LogicScheme_Changed()
+        {
+            MainVar.SetChanged(true);
+        }
+
+        public void MainF_LogicScheme_NewBlockCreated(NodeViewModel node)
+        {
+            propertyGrid.SelectedObject = node;
+        }
+
+        public void MainF_LogicScheme_BlockSelected(NodeViewModel node)
+        {
+            propertyGrid.SelectedObject = node;
+        }
+
+        public void MainF_LogicScheme_NoBlockSelected()
+        {
+            propertyGrid.SelectedObject = null;
+        }
+
+        /// <summary>Opens the real-time debug link: the simulation while emulating, else Modbus with the connection settings.</summary>
+        public void MainF_LogicScheme_RealTimeDebugInit()
+        {
+            if (emulateMode)
+                realTimeDebugForSimulation = new RealTimeDebugForSimulation();
+            else
+                realTimeDebugViaModbus = new RealTimeDebugViaModbus(new modbus(), Config.Instance.slaveId, Config.Instance.Broadcast, MainF_IsTCPchecked());
+        }
+
+        /// <summary>Starts real-time debug of a scheme, or stops it and drops the link.</summary>
+        public bool MainF_LogicScheme_RealTimeDebugOnOff(int scheme, bool on, int crc)
+        {
+            if (on)
+            {
+                if (realTimeDebugForSimulation != null) return realTimeDebugForSimulation.RealTimeDebugStart(scheme, crc);
+                if (realTimeDebugViaModbus != null) return realTimeDebugViaModbus.RealTimeDebugStart(scheme, crc);
+                return false;
+            }
+            bool stopped = true;
+            if (realTimeDebugForSimulation != null) stopped = realTimeDebugForSimulation.RealTimeDebugStop();
+            if (realTimeDebugViaModbus != null) stopped = realTimeDebugViaModbus.RealTimeDebugStop();
+            realTimeDebugForSimulation = null;
+            realTimeDebugViaModbus = null;
+            return stopped;
+        }
+
+        /// <summary>Refreshes the used storage shortly after, when the device has taken the change.</summary>
+        public void MainF_EnableTimerVisualCfgStatusInfo()
+        {
+            timerVisualCfgStatusInfo.Start();
+        }
+
+        public void DisableMainPanelButtons()
+        {
+            mainMenu.Enabled = screenToolbar.Enabled = false;
+        }
+
+        public void EnableMainPanelButtons()
+        {
+            mainMenu.Enabled = screenToolbar.Enabled = true;
+        }
+
+        public void MainF_LogicScheme_RealTimeDebugUsedRAMCallback(string s)
+        {
+            if (logicScheme != null) SchemeUpdateUsedRAMInfo(s);
+        }
+
+        public void MainF_LogicScheme_RealTimeDebugNewDataCallback(ushort[] data)
+        {
+            if (logicScheme != null) SchemeUpdateDebugData(data);
+        }
+
+        public void MainF_LogicScheme_RealTimeDebugStatusInfoCallback(string s)
+        {
+            if (logicScheme != null) SchemeUpdateStatusInfo(s);
+        }
+
+        /// <summary>Writes one scheme into a file of its own.</summary>
+        public void SaveSingleSchemeToFile(int index, string name)
+        {
+            using (var dlg = new SaveFileDialog { Filter = Resources.cConfigFiles + " (*.lsch)|*.lsch", FileName = name, InitialDirectory = Config.Instance.CfgDir })
+            {
+                if (dlg.ShowDialog(this) != DialogResult.OK) return;
+                using (var sw = new StreamWriter(dlg.FileName, false, Encoding.UTF8))
+                    SchemeWriteToStream(sw, index);
+            }
+        }
+
+        /// <summary>Reads a scheme file into a new scheme tab.</summary>
+        public void LoadSingleSchemeFromFile()
+        {
+            using (var dlg = new OpenFileDialog { Filter = Resources.cConfigFiles + " (*.lsch)|*.lsch|" + Resources.cAllFiles + " (*.*)|*.*", InitialDirectory = Config.Instance.CfgDir })
+            {
+                if (dlg.ShowDialog(this) != DialogResult.OK) return;
+                using (var sr = new StreamReader(dlg.FileName, Encoding.UTF8))
+                    SchemeReadFromStream(sr);
+            }
+            MainF_LogicScheme_UpdateUsedConfigStorage();
+            MainF_LogicScheme_Changed();
         }
         #endregion
 

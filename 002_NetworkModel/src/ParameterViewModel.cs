@@ -37,7 +37,7 @@ namespace NetworkModel
         // --------------------------------------------------------------
         public string Name { get; set; }
         public string DisplayName { get; set; }
-        public object Value 
+        public dynamic Value 
         { 
             get 
             { 

@@ -5720,5 +5720,35 @@ namespace DownloadTool.Properties {
                 return ResourceManager.GetString("wWriteF", resourceCulture);
             }
         }
+
+        public static string blDeviceInfo {
+            get {
+                return ResourceManager.GetString("blDeviceInfo", resourceCulture);
+            }
+        }
+        
+        public static string blMinAvgMax {
+            get {
+                return ResourceManager.GetString("blMinAvgMax", resourceCulture);
+            }
+        }
+        
+        public static string blModbusRTUHoldingRW32 {
+            get {
+                return ResourceManager.GetString("blModbusRTUHoldingRW32", resourceCulture);
+            }
+        }
+        
+        public static string pDeviceInfoType {
+            get {
+                return ResourceManager.GetString("pDeviceInfoType", resourceCulture);
+            }
+        }
+        
+        public static string pDeviceInfoTypeDescr {
+            get {
+                return ResourceManager.GetString("pDeviceInfoTypeDescr", resourceCulture);
+            }
+        }
     }
 }

@@ -202,10 +202,10 @@ namespace DownloadTool
                     if (realTimeDebugActive)
                     {
                         var deleteDataToSend =
-                            new LogicSchemeRTDebugDeleteScheme((ushort) (int) selectedItem.Tag);
+                            new LogicSchemeRTDebugDeleteScheme((ushort) (int) item.Tag);
                         MainForm.MainF.MainF_LogicScheme_RealTimeDebugSendCMD(deleteDataToSend.dataToSend);
                         Debug.WriteLine("LogicSchemeRTDebugDeleteScheme {0}\n",
-                            (ushort) (int) selectedItem.Tag);
+                            (ushort) (int) item.Tag);
                     }
 
                     tabDynamic.DataContext = null;
@@ -1083,7 +1083,7 @@ namespace DownloadTool
             MainForm.MainF.MainF_LogicScheme_Changed();
             if (!realTimeDebugActive) return;
             var buf = Common.makeModbusRegsFromTxt(title);
-            var renameDataToSend = new LogicSchemeRTDebugChangeSchemeTitle((ushort) index, buf);
+            var renameDataToSend = new LogicSchemeRTDebugChangeSchemeTitle((ushort) (int) _tabItems[index].Tag, buf);
             MainForm.MainF.MainF_LogicScheme_RealTimeDebugSendCMD(renameDataToSend.dataToSend);
             Debug.WriteLine("LogicSchemeRTDebugChangeSchemeTitle id:{0}, title:{1}\n", index, title);
         }

@@ -75,7 +75,7 @@ namespace Utils
 
     public enum eModbusDataFormat { Unsigned16bit, Signed16bit, Float }
 
-    public enum eModbus32BitDataFormat { IEEE_Float32bit, INT32bit, UINT32bit, UnsignedInt32bit }
+    public enum eModbus32BitDataFormat { UnsignedInt32bit, INT32bit, UINT32bit, IEEE_Float32bit }
 
     public enum eModbus32BitByteOrder { Normal_Order, BE_NoByteSwap, LE_ByteSwap, LE_WordSwap }
 

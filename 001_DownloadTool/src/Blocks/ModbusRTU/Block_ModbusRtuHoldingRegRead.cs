@@ -55,7 +55,7 @@ namespace DownloadTool.Blocks.ModbusRTU {
         public eModbusPollingSpeed PollSpeed {
             get { return Parameters[2].Value; }
             set {
-                if (value < 0 || value > eModbusPollingSpeed.VerySlow) return;
+                if (value < 0 || value > eModbusPollingSpeed.UltraHigh) return;
                 if (Parameters[2].Value == value) return;
                 Parameters[2].Value = value;
             }

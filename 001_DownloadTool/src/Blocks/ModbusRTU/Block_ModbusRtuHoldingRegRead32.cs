@@ -79,7 +79,7 @@ namespace DownloadTool.Blocks.ModbusRTU
             }
             set
             {
-                if (value >= eModbusPollingSpeed.Ultra && value <= eModbusPollingSpeed.Slow)
+                if (value >= eModbusPollingSpeed.VerySlow && value <= eModbusPollingSpeed.UltraHigh)
                 {
                     if (Parameters[2].Value != value)
                     {
@@ -101,7 +101,7 @@ namespace DownloadTool.Blocks.ModbusRTU
             }
             set
             {
-                if (value >= eModbus32BitDataFormat.INT32bit && value <= eModbus32BitDataFormat.UINT32bit)
+                if (value >= eModbus32BitDataFormat.UnsignedInt32bit && value <= eModbus32BitDataFormat.IEEE_Float32bit)
                 {
                     if (Parameters[3].Value != value)
                     {
@@ -123,7 +123,7 @@ namespace DownloadTool.Blocks.ModbusRTU
             }
             set
             {
-                if (value >= eModbus32BitByteOrder.BE_NoByteSwap && value <= eModbus32BitByteOrder.LE_WordSwap)
+                if (value >= eModbus32BitByteOrder.Normal_Order && value <= eModbus32BitByteOrder.LE_WordSwap)
                 {
                     if (Parameters[4].Value != value)
                     {

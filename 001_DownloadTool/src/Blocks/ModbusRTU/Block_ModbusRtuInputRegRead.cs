@@ -49,7 +49,7 @@ namespace DownloadTool.Blocks.ModbusRTU
       }
     }
 
-    [Category("Element"), ReadOnly(false), LDisplayName("pPollSpeed"), Description("pPollSpeedDescr")]
+    [Category("Element"), ReadOnly(false), LDisplayName("pPollSpeed"), LDescription("pPollSpeedDescr")]
     public eModbusPollingSpeed PollSpeed
     {
       get { return Parameters[2].Value; }

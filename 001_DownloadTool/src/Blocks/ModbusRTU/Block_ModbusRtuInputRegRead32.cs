@@ -66,7 +66,7 @@ namespace DownloadTool.Blocks.ModbusRTU
             get { return Parameters[2].Value; }
             set
             {
-                if ((value < eModbusPollingSpeed.Fast) || (value > eModbusPollingSpeed.Slow)) return;
+                if ((value < eModbusPollingSpeed.VerySlow) || (value > eModbusPollingSpeed.UltraHigh)) return;
                 if (Parameters[2].Value != value) Parameters[2].Value = value;
             }
         }
@@ -94,7 +94,7 @@ namespace DownloadTool.Blocks.ModbusRTU
             get { return Parameters[4].Value; }
             set
             {
-                if ((value < eModbus32BitByteOrder.Normal_Order) || (value > eModbus32BitByteOrder.LE_ByteSwap)) return;
+                if ((value < eModbus32BitByteOrder.Normal_Order) || (value > eModbus32BitByteOrder.LE_WordSwap)) return;
                 if (Parameters[4].Value != value) Parameters[4].Value = value;
             }
         }

@@ -86,11 +86,11 @@ namespace DownloadTool.Blocks.ModbusTCP
         [System.ComponentModel.Category("Element")]
         [System.ComponentModel.ReadOnly(false)]
         [LDisplayName(nameof(Resources.pPollSpeed))]
-        [System.ComponentModel.Description(nameof(Resources.pPollSpeedDescr))]
+        [LDescription(nameof(Resources.pPollSpeedDescr))]
         public eModbusPollingSpeed PollSpeed {
             get { return Parameters[4].Value; }
             set {
-                if (value < eModbusPollingSpeed.VerySlow || value > eModbusPollingSpeed.VeryFast) return;
+                if (value < eModbusPollingSpeed.VerySlow || value > eModbusPollingSpeed.UltraHigh) return;
                 if (Parameters[4].Value != value)
                     Parameters[4].Value = value;
             }

@@ -92,7 +92,7 @@ namespace DownloadTool.Blocks.ModbusTCP
     [System.ComponentModel.Category("Element")]
     [System.ComponentModel.ReadOnly(false)]
     [LDisplayName("pPollSpeed")]
-    [System.ComponentModel.Description("pPollSpeedDescr")]
+    [LDescription("pPollSpeedDescr")]
     public eModbusPollingSpeed PollSpeed
     {
       get { return Parameters[4].Value; }

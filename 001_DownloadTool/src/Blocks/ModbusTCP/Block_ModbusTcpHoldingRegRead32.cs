@@ -110,7 +110,7 @@ namespace DownloadTool.Blocks.ModbusTCP
         [Category("Element")]
         [ReadOnly(false)]
         [LDisplayName("pPollSpeed")]
-        [Description("pPollSpeedDescr")]
+        [LDescription("pPollSpeedDescr")]
         public eModbusPollingSpeed PollSpeed
         {
             get { return Parameters[4].Value; }

@@ -91,7 +91,7 @@ namespace DownloadTool.Blocks.ModbusTCP
 
         [Category("Element"), ReadOnly(false)]
         [LDisplayName("pPollSpeed", categoryLocalized: false)]
-        [System.ComponentModel.Description("pPollSpeedDescr")]
+        [LDescription("pPollSpeedDescr")]
         public eModbusPollingSpeed PollSpeed
         {
             get { return Parameters[4].Value; }
@@ -104,7 +104,7 @@ namespace DownloadTool.Blocks.ModbusTCP
         public eModbusDataFormat Format
         {
             get { return Parameters[5].Value; }
-            set { if (value < 0 || value > eModbusDataFormat.Signed16bit) return; if (Parameters[5].Value != value) Parameters[5].Value = value; }
+            set { if (value < 0 || value > eModbusDataFormat.Float) return; if (Parameters[5].Value != value) Parameters[5].Value = value; }
         }
         
     }

@@ -122,7 +122,7 @@ namespace DownloadTool.Blocks.ModbusTCP
         [Category("Element")]
         [ReadOnly(false)]
         [LDisplayName("pPollSpeed")]
-        [System.ComponentModel.Description("pPollSpeedDescr")]
+        [LDescription("pPollSpeedDescr")]
         public eModbusPollingSpeed PollSpeed
         {
             get { return Parameters[4].Value; }

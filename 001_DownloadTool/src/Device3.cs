@@ -65,6 +65,21 @@ namespace DownloadTool
             set { _uiDefaultTextColor = value; MainVar.SetChanged(true); }
         }
 
+        /// <summary>Master RS-485 port: index into MasterSettingsF's baud rates (115200 ... 2400).</summary>
+        [LCategory("catMasterRS485"), LDisplayName("pRS485Baudrate"), LDescription("pRS485BaudrateDescr")]
+        public int RS485Baudrate { get; set; }
+
+        /// <summary>Index into MasterSettingsF's parities (none, odd, even).</summary>
+        [LCategory("catMasterRS485"), LDisplayName("pRS485Parity"), LDescription("pRS485ParityDescr")]
+        public int RS485Parity { get; set; }
+
+        /// <summary>Index into MasterSettingsF's stop bits (1, 2).</summary>
+        [LCategory("catMasterRS485"), LDisplayName("pRS485StopBits"), LDescription("pRS485StopBitsDescr")]
+        public int RS485StopBits { get; set; }
+
+        [LCategory("catMasterRS485"), LDisplayName("pRS485Timeout"), LDescription("pRS485TimeoutDescr")]
+        public int RS485Timeout { get; set; } = 100;
+
         /// <summary>Makes the first device the main one, shown and active in the renderer.</summary>
         public void Init()
         {
@@ -115,6 +130,8 @@ namespace DownloadTool
             DisplayPanel.Clear();
             UIBackgroundColor = MainVar.DefUIBackgroundColor;
             UIDefaultTextColor = MainVar.DefUITextColor;
+            RS485Baudrate = RS485Parity = RS485StopBits = 0;
+            RS485Timeout = 100;
             MainVar.SetChanged(false);
         }
 

@@ -52,6 +52,7 @@ namespace DownloadTool
 
         private readonly ToolStripComboBox cbScreens = new ToolStripComboBox { Name = "cbScreens", DropDownStyle = ComboBoxStyle.DropDownList };
         private string projectFileName = null;
+        private readonly modbus mb = new modbus();
 
         private readonly ToolStripStatusLabel lblUsedLogicStorage = new ToolStripStatusLabel();
         private MenuStrip mainMenu;
@@ -188,8 +189,43 @@ namespace DownloadTool
             file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add("Exit", null, (s, e) => Close());
             menu.Items.Add(file);
+            var device = new ToolStripMenuItem(Resources.tsDevice);
+            device.DropDownItems.Add(Resources.wSetDT, null, (s, e) => OpenRtcForm());
+            device.DropDownItems.Add(Resources.btMasterRTUSettings, null, (s, e) => OpenMasterSettings());
+            device.DropDownItems.Add(Resources.msgUpdateFW, null, (s, e) => { using (var f = new FwUpdateF()) f.ShowDialog(this); });
+            menu.Items.Add(device);
             MainMenuStrip = menu;
             return menu;
+        }
+
+        /// <summary>Reads and sets the device's clock over the main window's connection.</summary>
+        public MasterReadWriteRtcF CreateRtcForm()
+        {
+            return new MasterReadWriteRtcF(mb, Config.Instance.slaveId, Config.Instance.Broadcast, MainF_IsTCPchecked());
+        }
+
+        private void OpenRtcForm()
+        {
+            using (var f = CreateRtcForm()) f.ShowDialog(this);
+        }
+
+        /// <summary>Edits the master RS-485 settings that the project keeps; true when they were stored.</summary>
+        public bool OpenMasterSettings()
+        {
+            using (var f = new MasterSettingsF())
+            {
+                f.baudID = MainDevice.RS485Baudrate;
+                f.parity = MainDevice.RS485Parity;
+                f.stopbits = MainDevice.RS485StopBits;
+                f.responseTimeout = MainDevice.RS485Timeout;
+                if (f.ShowDialog(this) != DialogResult.OK) return false;
+                MainDevice.RS485Baudrate = f.baudID;
+                MainDevice.RS485Parity = f.parity;
+                MainDevice.RS485StopBits = f.stopbits;
+                MainDevice.RS485Timeout = f.responseTimeout;
+                MainVar.SetChanged(true);
+                return true;
+            }
         }
 
         private ToolStrip CreateScreenToolbar()

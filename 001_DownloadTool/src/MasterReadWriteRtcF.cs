@@ -219,6 +219,7 @@ namespace DownloadTool
                 {
                     mb.Close();
                 }
+                mb.OverTcp = isTcp;
                 bool isOpen = false;
                 if (isTcp)
                 {

@@ -114,6 +114,10 @@ namespace DownloadTool
             f.WriteLine("$Device");
             f.WriteLine("UIBackgroundColor=" + ColorText(main.UIBackgroundColor));
             f.WriteLine("UIDefaultTextColor=" + ColorText(main.UIDefaultTextColor));
+            f.WriteLine("RS485Baudrate=" + main.RS485Baudrate);
+            f.WriteLine("RS485Parity=" + main.RS485Parity);
+            f.WriteLine("RS485StopBits=" + main.RS485StopBits);
+            f.WriteLine("RS485Timeout=" + main.RS485Timeout);
             for (int i = 0; i < Device3.Screens.Count; i++)
             {
                 DisplayPanel panel = Device3.Screens[i].DisplayPanel;

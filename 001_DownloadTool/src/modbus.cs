@@ -634,7 +634,7 @@ namespace DownloadTool
 
                                     if (answer.Length == 5 && answer[1] == ((byte)func | 0x80))
                                     {
-                                        modbusStatus = "Slave device send error " + answer[1].ToString("x2");
+                                        modbusStatus = "Slave device send error " + answer[2].ToString("x2");
                                         return new byte[0];
                                     }
                                 }
@@ -911,7 +911,12 @@ namespace DownloadTool
                         Write(message, 0, message.Length);
 
                         if (modbusStatus != "")
-                            return err;
+                        {
+                            if (address == 0)
+                                return 1;
+                            err++;
+                            continue;
+                        }
                         if (address > 0)//не широковещательный запрос
                         {
                             bool retry = false;
@@ -1096,7 +1101,12 @@ namespace DownloadTool
                         Write(message, 0, message.Length);
 
                         if (modbusStatus != "")
-                            return err;
+                        {
+                            if (address == 0)
+                                return 1;
+                            err++;
+                            continue;
+                        }
                         if (address > 0)//не широковещательный запрос
                         {
                             bool retry = false;
@@ -1334,8 +1344,14 @@ namespace DownloadTool
                 {
                     SmartSleep2(needcnt,0);
 
-                    readCount = readCount + Read(recBytes, 0, 6);
-                    readCount = readCount + Read(recBytes, 6, recBytes[5]);
+                    // A reply may arrive in several segments: read until the MBAP length is complete.
+                    int tcpLen = 6, got = 1;
+                    while (readCount < tcpLen && got > 0)
+                    {
+                        got = Read(recBytes, readCount, tcpLen - readCount);
+                        readCount = readCount + got;
+                        if (readCount >= 6) tcpLen = Math.Min(recBytes.Length, 6 + ((recBytes[4] << 8) | recBytes[5]));
+                    }
 
                 }
                 else
@@ -1409,7 +1425,7 @@ namespace DownloadTool
                     {
                         if (answer.Length == 5 && answer[1] == (func | 0x80))
                         {
-                            modbusStatus = "Slave device send error " + answer[1].ToString("x2");
+                            modbusStatus = "Slave device send error " + answer[2].ToString("x2");
                             return new byte[0];
                         }
                     }
@@ -1449,7 +1465,7 @@ namespace DownloadTool
                     {
                         if (answer.Length == 5 && answer[1] == (6 | 0x80))
                         {
-                            modbusStatus = "Slave device send error " + answer[1].ToString("x2");
+                            modbusStatus = "Slave device send error " + answer[2].ToString("x2");
                             return new byte[0];
                         }
                     }

@@ -51,7 +51,9 @@ namespace DownloadTool
             }
             catch
             {
-
+                // libgdiplus (Mono) cannot lock an RGB565 bitmap.
+                bitmap = DisplayPanel.FrameToBitmap(pixelValues);
+                bmpData = null;
             }
             finally
             {

@@ -193,6 +193,9 @@ namespace DownloadTool
             device.DropDownItems.Add(Resources.wSetDT, null, (s, e) => OpenRtcForm());
             device.DropDownItems.Add(Resources.btMasterRTUSettings, null, (s, e) => OpenMasterSettings());
             device.DropDownItems.Add(Resources.msgUpdateFW, null, (s, e) => { using (var f = new FwUpdateF()) f.ShowDialog(this); });
+            device.DropDownItems.Add(new ToolStripSeparator());
+            device.DropDownItems.Add(Resources.btEmulate, null, (s, e) => StartEmulation());
+            device.DropDownItems.Add(Resources.btEmulateStop, null, (s, e) => StopEmulation());
             menu.Items.Add(device);
             MainMenuStrip = menu;
             return menu;
@@ -207,6 +210,45 @@ namespace DownloadTool
         private void OpenRtcForm()
         {
             using (var f = CreateRtcForm()) f.ShowDialog(this);
+        }
+
+        /// <summary>The window of the simulated device while emulating.</summary>
+        public Form EmulationWindow { get; private set; }
+
+        private ushort[] LogicSchemesForSimulation() { return logicScheme != null ? SerializeLogicSchemes() : new ushort[0]; }
+
+        /// <summary>Hands the project to the simulated device and shows it.</summary>
+        public void StartEmulation()
+        {
+            if (EmulationWindow != null) return;
+            string err;
+            ushort[] uiConfig = BinaryUIConfig.MakeBinaryUIConfig(MainDevice, out err);
+            if (uiConfig == null)
+            {
+                MsgBox.Show(this, err, Resources.btEmulate, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            string icons = Path.Combine(Path.GetTempPath(), "DownloadTool_emulation.bfs");
+            if (IList.Items.Count == 0 || !IList.SaveFS(icons, true)) icons = "";
+            DeviceSimulation.Device_UI_init(new ushort[0], BinaryUIConfig.SerializeUserVars(MainDevice), uiConfig, icons, LogicSchemesForSimulation());
+            emulateMode = true;
+            var device = new Controls.Device3_Simulation { Dock = DockStyle.Fill };
+            device.SetTheme(Config.Instance.DeviceTheme);
+            EmulationWindow = new Form { Text = Resources.btEmulate, ClientSize = device.Size, FormBorderStyle = FormBorderStyle.FixedSingle, MaximizeBox = false };
+            EmulationWindow.Controls.Add(device);
+            EmulationWindow.FormClosed += (s, e) => StopEmulation();
+            EmulationWindow.Show(this);
+        }
+
+        /// <summary>Closes the simulated device.</summary>
+        public void StopEmulation()
+        {
+            if (EmulationWindow == null) return;
+            Form window = EmulationWindow;
+            EmulationWindow = null;
+            DeviceSimulation.Device_Close();
+            emulateMode = false;
+            window.Close();
         }
 
         /// <summary>Edits the master RS-485 settings that the project keeps; true when they were stored.</summary>

@@ -63,10 +63,12 @@ namespace DownloadTool.Controls {
             // Get the full control rectangle
             Rectangle rect = this.ClientRectangle;
 
-            // Create a region from this rectngle
-            this.Region = Region.FromHrgn(
-                Device3_Simulation.CreateRoundRectRgn(
-                    rect.Left, rect.Top, rect.Right, rect.Bottom, Radius, radius));
+            // Create a region from this rectngle (gdi32 is absent under Mono: the corners stay square)
+            try {
+                this.Region = Region.FromHrgn(
+                    Device3_Simulation.CreateRoundRectRgn(
+                        rect.Left, rect.Top, rect.Right, rect.Bottom, Radius, radius));
+            } catch (TypeLoadException) { }
 
             // Cause display update
             this.Invalidate();

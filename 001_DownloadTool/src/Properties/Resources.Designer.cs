@@ -5750,5 +5750,11 @@ namespace DownloadTool.Properties {
                 return ResourceManager.GetString("pDeviceInfoTypeDescr", resourceCulture);
             }
         }
+        
+        public static string pErrorBacnetReadMainProperties {
+            get {
+                return ResourceManager.GetString("pErrorBacnetReadMainProperties", resourceCulture);
+            }
+        }
     }
 }

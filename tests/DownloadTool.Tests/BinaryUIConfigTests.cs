@@ -8,9 +8,7 @@ namespace DownloadTool.Tests
 {
     public class BinaryUIConfigTests
     {
-        private static readonly WidgetType[] Kinds =
-            { WidgetType.Text, WidgetType.Button, WidgetType.ButtonArray, WidgetType.Icon, WidgetType.Bar,
-              WidgetType.Slider, WidgetType.Switch, WidgetType.Input, WidgetType.ImageButton };
+        private static readonly WidgetType[] Kinds = ScreenDesignerTests.Kinds;
 
         [Fact]
         public void ConfigOfEveryWidgetKindAndTheScreenTextsLoadsBack()

@@ -11,7 +11,7 @@ namespace DownloadTool.Tests
 {
     public class ScreenDesignerTests
     {
-        private static readonly WidgetType[] Kinds =
+        internal static readonly WidgetType[] Kinds =
             { WidgetType.Text, WidgetType.Button, WidgetType.ButtonArray, WidgetType.Icon, WidgetType.Bar,
               WidgetType.Slider, WidgetType.Switch, WidgetType.Input, WidgetType.ImageButton };
 

@@ -426,7 +426,7 @@ namespace DownloadTool
             {
                 ClearProject();
                 using (var sr = new StreamReader(fileName, Encoding.UTF8))
-                    if (logicScheme != null) ProjectFile.Read(sr, ReadLogicSchemes);
+                    if (logicScheme != null) ProjectFile.Read(sr, r => SchemeReadFromStream(r, true));
                     else ProjectFile.Read(sr);
                 projectFileName = fileName;
                 Config.Instance.CfgDir = Path.GetDirectoryName(Path.GetFullPath(fileName));
@@ -463,7 +463,7 @@ namespace DownloadTool
                 using (var sw = new StreamWriter(fileName, false, Encoding.UTF8))
                 {
                     ProjectFile.Write(sw);
-                    if (logicScheme != null) WriteLogicSchemes(sw);
+                    if (logicScheme != null) SchemeWriteToStream(sw, -1);
                 }
                 projectFileName = fileName;
                 Config.Instance.CfgDir = Path.GetDirectoryName(Path.GetFullPath(fileName));
@@ -484,10 +484,6 @@ namespace DownloadTool
 
         private ushort[] SerializeLogicSchemes() { return BinaryUIConfig.SerializeLogicSchemes(Scheme); }
 
-        private void WriteLogicSchemes(StreamWriter sw) { Scheme.WriteToStream(sw, "Logic_scheme", -1); }
-
-        private void ReadLogicSchemes(StreamReader sr) { Scheme.ReadFromStream(sr, true); }
-
         private void ClearLogicSchemes() { Scheme.ClearLogicScheme(); }
 
         private void SchemeUpdateUsedConfigStorageInfo(int regs) { Scheme.UpdateUsedConfigStorageInfo(regs); }
@@ -498,9 +494,11 @@ namespace DownloadTool
 
         private void SchemeUpdateStatusInfo(string s) { Scheme.UpdateStatusInfo(s); }
 
+        /// <summary>Writes one scheme, or all of them for index -1.</summary>
         private void SchemeWriteToStream(StreamWriter sw, int index) { Scheme.WriteToStream(sw, "Logic_scheme", index); }
 
-        private void SchemeReadFromStream(StreamReader sr) { Scheme.ReadFromStream(sr, false); }
+        /// <summary>Reads schemes: replacing all of them, or into new tabs.</summary>
+        private void SchemeReadFromStream(StreamReader sr, bool replaceAll) { Scheme.ReadFromStream(sr, replaceAll); }
 
         /// <summary>Sends a real-time debug command over the active link; without one it does nothing.</summary>
         public void MainF_LogicScheme_RealTimeDebugSendCMD(List<ushort> cmd)
@@ -613,7 +611,7 @@ namespace DownloadTool
             {
                 if (dlg.ShowDialog(this) != DialogResult.OK) return;
                 using (var sr = new StreamReader(dlg.FileName, Encoding.UTF8))
-                    SchemeReadFromStream(sr);
+                    SchemeReadFromStream(sr, false);
             }
             MainF_LogicScheme_UpdateUsedConfigStorage();
             MainF_LogicScheme_Changed();
@@ -687,10 +685,9 @@ namespace DownloadTool
             edSlaveAdr.Value = Math.Min(edSlaveAdr.Maximum, cfg.slaveId);
             cbBroadcast.Checked = cfg.Broadcast;
             UpdateConnectionControls();
-            foreach (Control c in new Control[] { rbTcp, cbPort, cbBaud, cbDataBits, cbParity, cbStopBits, edIpAddr, edIpPort, edSlaveAdr, cbBroadcast })
+            foreach (Control c in new Control[] { cbPort, cbBaud, cbDataBits, cbParity, cbStopBits, edIpAddr })
             {
                 c.TextChanged += (s, e) => StoreConnectionSettings();
-                c.Leave += (s, e) => StoreConnectionSettings();
             }
             rbTcp.CheckedChanged += (s, e) => StoreConnectionSettings();
             cbBroadcast.CheckedChanged += (s, e) => StoreConnectionSettings();

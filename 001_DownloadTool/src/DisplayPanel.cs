@@ -627,17 +627,20 @@ namespace DownloadTool
             if (data == null) return;
             List<ViewElement> added = new List<ViewElement>();
             foreach (ViewElement src in LeonisCopyPaste.fromArray(data).list)
-            {
-                ViewElement el = NewWidget(src.wType);
-                el.CopyFrom(src);
-                AddWidjet(el.wType, el.PositionX, el.PositionY, el.Width, el.Height, null, el, true);
-                added.Add(el);
-            }
+                added.Add(AddCopy(src, false));
             SelectScreen();
             MultiSelect = true;
             foreach (ViewElement el in added) el.Selected = true;
             MultiSelect = false;
             MainVar.SetChanged(true);
+        }
+
+        /// <summary>Adds a new widget that copies src (with its name, or a new one).</summary>
+        private ViewElement AddCopy(ViewElement src, bool withName)
+        {
+            ViewElement el = NewWidget(src.wType);
+            el.CopyFrom(src, withName);
+            return AddWidjet(el.wType, el.PositionX, el.PositionY, el.Width, el.Height, null, el, true);
         }
 
         /// <summary>Takes the password, texts and copies of the widgets of another screen, names included.</summary>
@@ -647,11 +650,7 @@ namespace DownloadTool
             ScreenPassword = from.ScreenPassword;
             Array.Copy(from._texts, _texts, _texts.Length);
             foreach (ViewElement src in from._widgets)
-            {
-                ViewElement el = NewWidget(src.wType);
-                el.CopyFrom(src, true);
-                AddWidjet(el.wType, el.PositionX, el.PositionY, el.Width, el.Height, null, el, true);
-            }
+                AddCopy(src, true);
             MainVar.SetChanged(true);
         }
 

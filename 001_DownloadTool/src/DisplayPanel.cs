@@ -114,6 +114,7 @@ namespace DownloadTool
             {
                 if (value && !_active)
                 {
+                    _active = true;
                     InitRenderer();
                     LVGL.ClearScreen();
                     foreach (ViewElement el in _widgets) CreateLVGLObject(el);
@@ -494,7 +495,11 @@ namespace DownloadTool
         {
             foreach (ViewElement el in SelectedElements) el.Selected = false;
             if (Device != null) Device.SelectedElement = null;
-            if (Device != null && Device.propertyGrid != null) Device.propertyGrid.SelectedObject = this;
+            if (Device != null && Device.propertyGrid != null)
+            {
+                Device.propertyGrid.SelectedObject = null;
+                Device.propertyGrid.SelectedObject = this;
+            }
             Focus();
         }
 

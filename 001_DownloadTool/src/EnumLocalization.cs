@@ -488,12 +488,21 @@ namespace DownloadTool
 		}
 		#endregion
 		#region ReadOnly
+		/// <summary>The private field of an attribute, such as ReadOnlyAttribute's "isReadOnly": .NET
+		/// names it so, Mono names it after its property ("&lt;IsReadOnly&gt;k__BackingField").</summary>
+		public static FieldInfo AttributeField(Attribute attrib, String name)
+		{
+			const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			return attrib.GetType().GetField(name, flags)
+				?? attrib.GetType().GetField("<" + Char.ToUpperInvariant(name[0]) + name.Substring(1) + ">k__BackingField", flags);
+		}
+
 		public static void SetReadOnly(PropertyDescriptor propDescr, Boolean ro)
 		{
 			ReadOnlyAttribute attrib = propDescr.Attributes[typeof(ReadOnlyAttribute)] as ReadOnlyAttribute;
 			if (attrib != null)
 			{
-				FieldInfo fld = attrib.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+				FieldInfo fld = AttributeField(attrib, "isReadOnly");
 				if (fld != null)
 					fld.SetValue(attrib, ro);
 			}

@@ -46,7 +46,7 @@ namespace DownloadTool
         private readonly ComboBox cbParity = new ComboBox { Name = "cbParity", DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly ComboBox cbStopBits = new ComboBox { Name = "cbStopBits", DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly TextBox edIpAddr = new TextBox { Name = "edIpAddr" };
-        private readonly NumericUpDown edIpPort = new NumericUpDown { Name = "edIpPort", Minimum = 1, Maximum = 65535 };
+        private readonly NumericUpDown edIpPort = new NumericUpDown { Name = "edIpPort", Minimum = 1, Maximum = 32000 };
         private readonly NumericUpDown edSlaveAdr = new NumericUpDown { Name = "edSlaveAdr", Minimum = 0, Maximum = 247 };
         private readonly CheckBox cbBroadcast = new CheckBox { Name = "cbBroadcast", Text = Resources.cbBroadcast, AutoSize = true };
 
@@ -88,6 +88,7 @@ namespace DownloadTool
             tabs.TabPages.AddRange(new[] { tabScreen, tabScheme, tabIcons });
             split.Panel1.Controls.Add(tabs);
             split.Panel2.Controls.Add(propertyGrid);
+            propertyGrid.PropertyValueChanged += (s, e) => MainVar.SetChanged(true);
             split.Panel2.Controls.Add(CreateConnectionSettings());
             Controls.Add(split);
             Controls.Add(status);
@@ -536,30 +537,37 @@ namespace DownloadTool
             propertyGrid.SelectedObject = null;
         }
 
-        /// <summary>Opens the real-time debug link: the simulation while emulating, else Modbus with the connection settings.</summary>
+        /// <summary>Opens the real-time debug link, the only one kept: the simulation while emulating, else Modbus with the connection settings.</summary>
         public void MainF_LogicScheme_RealTimeDebugInit()
         {
+            DropRealTimeDebugLinks();
             if (emulateMode)
                 realTimeDebugForSimulation = new RealTimeDebugForSimulation();
             else
                 realTimeDebugViaModbus = new RealTimeDebugViaModbus(new modbus(), Config.Instance.slaveId, Config.Instance.Broadcast, MainF_IsTCPchecked());
         }
 
-        /// <summary>Starts real-time debug of a scheme, or stops it and drops the link.</summary>
+        /// <summary>Starts real-time debug of a scheme, dropping the link when the start fails, or stops it and drops the link.</summary>
         public bool MainF_LogicScheme_RealTimeDebugOnOff(int scheme, bool on, int crc)
         {
             if (on)
             {
-                if (realTimeDebugForSimulation != null) return realTimeDebugForSimulation.RealTimeDebugStart(scheme, crc);
-                if (realTimeDebugViaModbus != null) return realTimeDebugViaModbus.RealTimeDebugStart(scheme, crc);
-                return false;
+                bool started = realTimeDebugForSimulation != null ? realTimeDebugForSimulation.RealTimeDebugStart(scheme, crc)
+                    : realTimeDebugViaModbus != null && realTimeDebugViaModbus.RealTimeDebugStart(scheme, crc);
+                if (!started) DropRealTimeDebugLinks();
+                return started;
             }
             bool stopped = true;
             if (realTimeDebugForSimulation != null) stopped = realTimeDebugForSimulation.RealTimeDebugStop();
             if (realTimeDebugViaModbus != null) stopped = realTimeDebugViaModbus.RealTimeDebugStop();
+            DropRealTimeDebugLinks();
+            return stopped;
+        }
+
+        private void DropRealTimeDebugLinks()
+        {
             realTimeDebugForSimulation = null;
             realTimeDebugViaModbus = null;
-            return stopped;
         }
 
         /// <summary>Refreshes the used storage shortly after, when the device has taken the change.</summary>

@@ -1,6 +1,6 @@
 /*
- * Orders a class's properties in the property grid by their PropertyOrder attribute, then by
- * name; properties without the attribute come last.
+ * Shows a block's own properties (category MainVar.cCategory) in the property grid, ordered by
+ * their PropertyOrder attribute, then by name; properties without the attribute come last.
  */
 using System;
 using System.ComponentModel;
@@ -25,7 +25,7 @@ namespace OrderedPropertyGrid
 
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
         {
-            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(value, attributes);
+            PropertyDescriptorCollection props = new DownloadTool.ElementPropertiesConverter().GetProperties(context, value, attributes);
             string[] names = props.Cast<PropertyDescriptor>()
                 .OrderBy(p => p.Attributes[typeof(PropertyOrderAttribute)] is PropertyOrderAttribute o ? o.Order : int.MaxValue)
                 .ThenBy(p => p.Name)

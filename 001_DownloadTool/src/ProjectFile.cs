@@ -134,18 +134,21 @@ namespace DownloadTool
         }
 
         /// <summary>Reads a project into the emptied device; the logic schemes' section goes to
-        /// readLogicScheme, or is skipped where there is none.</summary>
+        /// readLogicScheme, or is skipped where there is none. A file without the $Device section
+        /// before its schemes is refused.</summary>
         public static void Read(StreamReader f, Action<StreamReader> readLogicScheme = null)
         {
             Device3 main = Device3.Screens[0];
             Device3 screen = main;
             string line;
             var pending = new StringBuilder();
+            bool hasDevice = false;
             while ((line = f.ReadLine()) != null)
             {
+                if (line.Trim() == "$Device") hasDevice = true;
                 if (line.Trim() == "$Logic_scheme")
                 {
-                    ReadSectionsText(pending.ToString(), ref screen);
+                    ReadSectionsText(pending.ToString(), hasDevice, ref screen);
                     pending.Clear();
                     if (readLogicScheme != null) readLogicScheme(f);
                     else while ((line = f.ReadLine()) != null && line.Trim() != "***") { }
@@ -153,13 +156,14 @@ namespace DownloadTool
                 }
                 pending.AppendLine(line);
             }
-            ReadSectionsText(pending.ToString(), ref screen);
+            ReadSectionsText(pending.ToString(), hasDevice, ref screen);
             main.ShowScreen();
             MainVar.SetChanged(false);
         }
 
-        private static void ReadSectionsText(string text, ref Device3 screen)
+        private static void ReadSectionsText(string text, bool hasDevice, ref Device3 screen)
         {
+            if (!hasDevice) throw new InvalidDataException("the file has no $Device section");
             Device3 main = Device3.Screens[0];
             foreach (Section s in ReadSections(new StringReader(text)))
             {

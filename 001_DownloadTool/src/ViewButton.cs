@@ -212,7 +212,7 @@ namespace DownloadTool
             ReadOnlyAttribute attrib = desriptor.Attributes[typeof(ReadOnlyAttribute)] as ReadOnlyAttribute;
             if (attrib != null)
             {
-                FieldInfo isreadonly = attrib.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo isreadonly = MainVar.AttributeField(attrib, "isReadOnly");
                 if (isreadonly != null)
                     isreadonly.SetValue(attrib, !Array.Exists<eButtonType>(btnTypes, x => x == _buttonType));
             }

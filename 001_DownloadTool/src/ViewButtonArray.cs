@@ -339,8 +339,7 @@ namespace DownloadTool
             ReadOnlyAttribute attr = pd.Attributes[typeof(ReadOnlyAttribute)] as ReadOnlyAttribute;
             if (attr != null)
             {
-                System.Reflection.FieldInfo fld = attr.GetType().GetField("isReadOnly",
-                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                System.Reflection.FieldInfo fld = MainVar.AttributeField(attr, "isReadOnly");
                 if (fld != null)
                     fld.SetValue(attr, !Array.Exists(btnTypes, x => x == _buttonArrayType));
             }

@@ -104,7 +104,7 @@ namespace DownloadTool
             ReadOnlyAttribute attrib = desriptor.Attributes[typeof(ReadOnlyAttribute)] as ReadOnlyAttribute;
             if (attrib != null)
             {
-                FieldInfo isreadonly = attrib.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo isreadonly = MainVar.AttributeField(attrib, "isReadOnly");
                 if (isreadonly != null)
                     isreadonly.SetValue(attrib, value);
             }
@@ -118,7 +118,7 @@ namespace DownloadTool
             BrowsableAttribute attrib = desriptor.Attributes[typeof(BrowsableAttribute)] as BrowsableAttribute;
             if (attrib != null)
             {
-                FieldInfo isreadonly = attrib.GetType().GetField("browsable", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo isreadonly = MainVar.AttributeField(attrib, "browsable");
                 if (isreadonly != null)
                     isreadonly.SetValue(attrib, value);
             }

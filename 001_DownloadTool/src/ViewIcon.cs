@@ -227,7 +227,7 @@ namespace DownloadTool
             var attribute = (ReadOnlyAttribute)descriptor.Attributes[typeof(ReadOnlyAttribute)];
             if (attribute != null)
             {
-                var field = attribute.GetType().GetField("isReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
+                var field = MainVar.AttributeField(attribute, "isReadOnly");
                 // The attribute comes from the type's descriptor, so the change applies to every
                 // ViewIcon, not only this one.
                 if (field != null) field.SetValue(attribute, !Array.Exists<eIconType>(iconType, x => x == _iconType));
@@ -244,7 +244,7 @@ namespace DownloadTool
             var attribute = (ReadOnlyAttribute)descriptor.Attributes[typeof(ReadOnlyAttribute)];
             if (attribute != null)
             {
-                var field = attribute.GetType().GetField("isReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
+                var field = MainVar.AttributeField(attribute, "isReadOnly");
                 if (field != null) field.SetValue(attribute, value);
             }
         }

@@ -75,7 +75,7 @@ namespace DownloadTool
             ReadOnlyAttribute attrib = descriptor.Attributes[typeof(ReadOnlyAttribute)] as ReadOnlyAttribute;
             if (attrib != null)
             {
-                FieldInfo isReadOnly = attrib.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo isReadOnly = MainVar.AttributeField(attrib, "isReadOnly");
                 if (isReadOnly != null)
                     isReadOnly.SetValue(attrib, !Array.Exists(btnTypes, x => x == _buttonType));
             }

@@ -162,7 +162,7 @@ namespace DownloadTool
             ReadOnlyAttribute attribute = descriptor.Attributes[typeof(ReadOnlyAttribute)] as ReadOnlyAttribute;
             if (attribute != null)
             {
-                FieldInfo fieldToChange = attribute.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo fieldToChange = MainVar.AttributeField(attribute, "isReadOnly");
                 if (fieldToChange != null)
                     fieldToChange.SetValue(attribute, !Array.Exists(textType, x => x == _textType));
             }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -61,6 +62,29 @@ namespace DownloadTool.Tests
                 Mouse(panel, "OnMouseDown", 300, 400);
                 Assert.False(a.Selected);
                 Assert.Same(panel, form.MainDevice.propertyGrid.SelectedObject);
+            }
+        }
+
+        [Fact]
+        public void GridEditsMarkTheProjectChangedAndFixedTextIsTyped()
+        {
+            using (var form = new MainForm())
+            {
+                var text = (ViewText)form.AddWidget(WidgetType.Text);
+                text.Selected = true;
+                PropertyGrid grid = form.MainDevice.propertyGrid;
+                PropertyDescriptorCollection props = TypeDescriptor.GetConverter(text).GetProperties(text);
+                props["TextType"].SetValue(text, eTextType.HR_Text);
+                Assert.True(props["Text"].IsReadOnly);
+                props["TextType"].SetValue(text, eTextType.Fixed_Text);
+                Assert.False(props["Text"].IsReadOnly);
+
+                MainVar.SetChanged(false);
+                props["Text"].SetValue(text, "Pump on");
+                typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(grid, new object[] { new PropertyValueChangedEventArgs(grid.SelectedGridItem, "") });
+                Assert.Equal("Pump on", text.Text);
+                Assert.True(form.MainDevice.Changed);
             }
         }
 
@@ -160,6 +184,19 @@ namespace DownloadTool.Tests
                 Assert.True(form.SaveProject(file));
                 Assert.Equal(saved, File.ReadAllText(file));
             }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void AFileWithoutTheDeviceSectionIsRefused()
+        {
+            string file = Path.GetTempFileName();
+            var bytes = new byte[4096];
+            new Random(7).NextBytes(bytes);
+            File.WriteAllBytes(file, bytes);
+            using (new MainForm())
+            using (var sr = new StreamReader(file))
+                Assert.Throws<InvalidDataException>(() => ProjectFile.Read(sr));
             File.Delete(file);
         }
     }

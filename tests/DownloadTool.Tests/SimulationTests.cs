@@ -58,6 +58,10 @@ namespace DownloadTool.Tests
             using (var form = new MainForm())
             {
                 form.Show();
+                Config.Instance.Broadcast = true;
+                form.MainF_LogicScheme_RealTimeDebugInit();
+                Config.Instance.Broadcast = false;
+                Assert.False(form.MainF_LogicScheme_RealTimeDebugOnOff(4, true, -1));
                 form.emulateMode = true;
                 form.MainF_LogicScheme_RealTimeDebugInit();
                 Assert.True(form.MainF_LogicScheme_RealTimeDebugOnOff(4, true, -1));

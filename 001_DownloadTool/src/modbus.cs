@@ -1269,7 +1269,7 @@ namespace DownloadTool
                 Logger.toLog("SmartSleep exception: " + err.Message);
             }
         }
-        static System.Diagnostics.Stopwatch _sw = null;
+        [ThreadStatic] static System.Diagnostics.Stopwatch _sw = null;
         public static void PreciseSleep(long ms)
         {
             if (ms == 0)

@@ -904,6 +904,7 @@ namespace DownloadTool
                                         case Utils.PropertyType.PROPERTY_TYPE_TEXT_STRING_FIXED_TEXT:
                                         {
                                             button.Text = p.Value;
+                                            isTextCleared = true;
                                             break;
                                         }
 

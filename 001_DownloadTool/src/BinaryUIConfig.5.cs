@@ -123,13 +123,13 @@ namespace DownloadTool
                         idx++;
                         break;
                     case eParameterType.System_Int32:
-                        Buffer.BlockCopy(data, idx, bData, 0, 4);
+                        Buffer.BlockCopy(data, idx * 2, bData, 0, 4);
                         Int32 Int32_val = BitConverter.ToInt32(bData, 0);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, Int32_val));
                         idx += 2;
                         break;
                     case eParameterType.System_Int64:
-                        Buffer.BlockCopy(data, idx, bData, 0, 8);
+                        Buffer.BlockCopy(data, idx * 2, bData, 0, 8);
                         Int64 Int64_val = BitConverter.ToInt64(bData, 0);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, Int64_val));
                         idx += 4;
@@ -139,31 +139,31 @@ namespace DownloadTool
                         idx++;
                         break;
                     case eParameterType.System_UInt32:
-                        Buffer.BlockCopy(data, idx, bData, 0, 4);
+                        Buffer.BlockCopy(data, idx * 2, bData, 0, 4);
                         UInt32 UInt32_val = BitConverter.ToUInt32(bData, 0);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, UInt32_val));
                         idx += 2;
                         break;
                     case eParameterType.System_UInt64:
-                        Buffer.BlockCopy(data, idx, bData, 0, 8);
+                        Buffer.BlockCopy(data, idx * 2, bData, 0, 8);
                         UInt64 UInt64_val = BitConverter.ToUInt64(bData, 0);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, UInt64_val));
                         idx += 4;
                         break;
                     case eParameterType.System_Single:
-                        Buffer.BlockCopy(data, idx, bData, 0, 4);
+                        Buffer.BlockCopy(data, idx * 2, bData, 0, 4);
                         float dataF = BitConverter.ToSingle(bData, 0);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, dataF));
                         idx += 2;
                         break;
                     case eParameterType.System_Double:
-                        Buffer.BlockCopy(data, idx, bData, 0, 8);
+                        Buffer.BlockCopy(data, idx * 2, bData, 0, 8);
                         double Double_val = BitConverter.ToDouble(bData, 0);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, Double_val));
                         idx += 4;
                         break;
                     case eParameterType.System_Decimal:
-                        Buffer.BlockCopy(data, idx, bData, 0, 8);
+                        Buffer.BlockCopy(data, idx * 2, bData, 0, 8);
                         UInt64 Decimal_val = BitConverter.ToUInt64(bData, 0);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, Decimal_val));
                         idx += 4;
@@ -171,7 +171,7 @@ namespace DownloadTool
                     case eParameterType.System_Object:
                         UInt16 length = data[idx++];
                         byte[] b = new byte[length * 2];
-                        Buffer.BlockCopy(data, idx, b, 0, length * 2);
+                        Buffer.BlockCopy(data, idx * 2, b, 0, length * 2);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, (short)data[idx]));
                         idx += length;
                         break;
@@ -181,13 +181,13 @@ namespace DownloadTool
                         idx += strVal.Length / 2 + 1;
                         break;
                     case eParameterType.System_IntPtr:
-                        Buffer.BlockCopy(data, idx, bData, 0, 4);
+                        Buffer.BlockCopy(data, idx * 2, bData, 0, 4);
                         Int32 IntPtr_val = BitConverter.ToInt32(bData, 0);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, IntPtr_val));
                         idx += 2;
                         break;
                     case eParameterType.System_UIntPtr:
-                        Buffer.BlockCopy(data, idx, bData, 0, 4);
+                        Buffer.BlockCopy(data, idx * 2, bData, 0, 4);
                         UInt32 UIntPtr_val = BitConverter.ToUInt32(bData, 0);
                         retval.Add(new KeyValuePair<eParameterType, object>(t, UIntPtr_val));
                         idx += 2;

@@ -52,6 +52,7 @@ namespace DownloadTool
             catch
             {
                 // libgdiplus (Mono) cannot lock an RGB565 bitmap.
+                bitmap.Dispose();
                 bitmap = DisplayPanel.FrameToBitmap(pixelValues);
                 bmpData = null;
             }
@@ -87,8 +88,12 @@ namespace DownloadTool
             if (Program.IsInDesignMode())
                 return;
             DeviceSimulation.LV_Process();
-            if (frameBuffer_ready)
+            if (frameBuffer_ready && this.BackgroundImage != backgroundImage)
+            {
+                Image shown = this.BackgroundImage;
                 this.BackgroundImage = backgroundImage;
+                if (shown != null) shown.Dispose();
+            }
         }
 
         private void DisplayPanel_DeviceSimulation_MouseDown(object sender, MouseEventArgs e)

@@ -591,8 +591,8 @@ namespace DownloadTool
                                 if (v >= 32767)
                                 {
                                     boot = true;
+                                    break;
                                 }
-                                break;
                             }
                             else Logger.toLog(mb.modbusStatus);
                         }

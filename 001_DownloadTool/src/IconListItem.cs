@@ -163,10 +163,9 @@ namespace DownloadTool
                 RawImageDataLoadedFromBfsFle = RawImageData;
                 IconSize = RawImageData.Length;
                 IconSize += 2500; // idarray
-                using (MemoryStream ms = new MemoryStream(RawImageDataLoadedFromBfsFle))
-                {
-                    pic.Image = Image.FromStream(ms, true);
-                }               
+                // The image reads from its stream for as long as it lives, so the stream stays open.
+                MemoryStream ms = new MemoryStream(RawImageDataLoadedFromBfsFle);
+                pic.Image = Image.FromStream(ms, true);
                 IconFileName = fName;
                 this.IconHeight = pic.Image.Height;
                 this.IconWidth = pic.Image.Width;

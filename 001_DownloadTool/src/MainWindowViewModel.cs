@@ -644,6 +644,7 @@ namespace DownloadTool
             {
                 fname = OpenFileDialog1.FileName;
             }
+            else return;
             foreach (PNode n in Network.LoadNodes(fname))
             {
             }

@@ -247,6 +247,8 @@ namespace DownloadTool
                 {
                     exception = e;
                     terminate = true;
+                    if (MainForm.MainF.IsHandleCreated)
+                        MainForm.MainF.BeginInvoke((MethodInvoker)(() => MsgBox.Show(MainForm.MainF, string.Format(Properties.Resources.logReadDevEx, e.Message), Properties.Resources.msgRealTimeDebugErr, MessageBoxButtons.OK, MessageBoxIcon.Error)));
                 }
             }
         }
@@ -392,6 +394,7 @@ namespace DownloadTool
         {
             terminate = true;
             DebugThread.Abort();
+            DebugThread.Join();
 
             Thread.Sleep(10);
             //write command DEBUG OFF

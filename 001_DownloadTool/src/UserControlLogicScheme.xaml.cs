@@ -402,6 +402,8 @@ namespace DownloadTool
             }
             catch
             {
+                ClearLogicScheme();
+                MessageBox.Show(Properties.Resources.msgLoadErr);
             }
         }
 
@@ -678,6 +680,8 @@ namespace DownloadTool
             }
             catch
             {
+                if (clearExistingAndFullConfigLoad) ClearLogicScheme();
+                else tabDynamic.DataContext = _tabItems;
                 return false;
             }
         }
@@ -735,6 +739,7 @@ namespace DownloadTool
                 if (Config.Instance.Broadcast)
                 {
                     MessageBox.Show(Properties.Resources.msgCanNotStartInteractiveDesignModeWhileBroadcastActive);
+                    return false;
                 }
 
                 UpdateStatusInfo(Properties.Resources.lStatusInfoTextConnecting);

@@ -53,6 +53,7 @@ namespace DownloadTool
                 LVGL.ChangeObjectSize(widjetID, this.Width, this.Height);
                 LVGL.ChangeShadowWidth(this.widjetID, 1);
             }
+            setRange();
         }
 
 

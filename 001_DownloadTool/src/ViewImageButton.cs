@@ -29,6 +29,7 @@ namespace DownloadTool
             if (Parent == null) return;
             LVGL.ChangeBgColor(widjetID, ButtonColor);
             LVGL.ChangeObjectSize(widjetID, Width, Height);
+            setRange();
         }
 
 

@@ -51,6 +51,7 @@ namespace DownloadTool
             LVGL.ChangeBgColor(widjetID, BackColor);
             LVGL.ChangeObjectPartColor(widjetID, IndicatorColor, LVGL.lvgl_Object_Part.LV_PART_INDICATOR);
             LVGL.ChangeObjectPartColor(widjetID, KnobColor, LVGL.lvgl_Object_Part.LV_PART_KNOB);
+            setRange();
         }
 
 

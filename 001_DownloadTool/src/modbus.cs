@@ -369,7 +369,7 @@ namespace DownloadTool
                 //Evaluate message:
                 if (CheckResponse(response, len))
                 {
-                    for (int i = 0; i < (response.Length - 5) / 2; i++)
+                    for (int i = 0; i < (len - 5) / 2; i++)
                     {
                         values[i] = response[(2 * i + 3)];
                         values[i] <<= 8;

@@ -6,7 +6,8 @@ what the program asks of a controller and keeps what is written to it:
 - identity: input registers 1000-1002 (HW id, FW, FS) and 31-33 (the same, for the HW check);
 - the clock: input registers 34-40 (seconds, minutes, hours, weekday, day, month, year - 2000),
   set by the SET_RTC command (10) of the command mailbox;
-- the command mailbox at holding register 0xFF72 with the bootloader: REBOOT (6) enters it,
+- the command mailbox at holding register 0xFF72 with the bootloader: REBOOT (6) enters it (after
+  --reboot-seconds, while the application still answers),
   ERASE (1) clears an image of the given length, DATA (2) writes words at a byte offset,
   VERIFY (0) compares the image's CRC with the one sent and puts 0xD0FE (or 0xBAD0) into the
   result register 0xFFFC, START (5) leaves it; holding registers 0xFFFD-0xFFFF give FS, HW and
@@ -16,7 +17,7 @@ what the program asks of a controller and keeps what is written to it:
   (commands) keep what is written.
 Every other register reads as what was last written to it, else 0.
 
-Run: python3 stubs/controller/controller.py --port 1502 [--image FILE]
+Run: python3 stubs/controller/controller.py --port 1502 [--image FILE] [--reboot-seconds S]
 With --image, the image held after a firmware update is written to FILE.
 """
 import argparse
@@ -42,12 +43,13 @@ def crc16(data):
 
 
 class Controller:
-    def __init__(self, fw, fs, image_file):
+    def __init__(self, fw, fs, image_file, reboot_seconds):
         self.lock = threading.Lock()
         self.holding = {}
         self.inputs = {1000: HW_ID, 1001: fw, 1002: fs, 31: HW_ID, 32: fw, 33: fs, 100: DEBUG_COUNT, 101: 123}
         self.fw, self.fs = fw, fs
-        self.bootloader = False
+        self.boot_at = None
+        self.reboot_seconds = reboot_seconds
         self.image = bytearray()
         self.clock_offset = 0.0
         self.image_file = image_file
@@ -66,8 +68,11 @@ class Controller:
         return self.inputs.get(reg, 0)
 
     def read_holding(self, reg):
-        boot = {BOOT_FS: self.fs, BOOT_HW: HW_ID, BOOT_FW: (self.fw | 0x8000) if self.bootloader else self.fw}
+        boot = {BOOT_FS: self.fs, BOOT_HW: HW_ID, BOOT_FW: (self.fw | 0x8000) if self.in_bootloader() else self.fw}
         return boot.get(reg, self.holding.get(reg, 0))
+
+    def in_bootloader(self):
+        return self.boot_at is not None and time.time() >= self.boot_at
 
     def write(self, start, values):
         for i, v in enumerate(values):
@@ -78,7 +83,7 @@ class Controller:
     def command(self, v):
         cmd = v[0]
         if cmd == 6:
-            self.bootloader = True
+            self.boot_at = time.time() + self.reboot_seconds
         elif cmd == 1:
             self.image = bytearray(b'\xff' * (v[4] | v[5] << 16))
             self.holding[RESULT] = 0
@@ -93,7 +98,7 @@ class Controller:
             length = v[4] | v[5] << 16
             self.holding[RESULT] = VERIFY_OK if crc16(self.image[:length]) == v[6] else VERIFY_BAD
         elif cmd == 5:
-            self.bootloader = False
+            self.boot_at = None
             if self.image_file:
                 with open(self.image_file, 'wb') as f:
                     f.write(self.image)
@@ -152,9 +157,10 @@ def main():
     p.add_argument('--fw', type=int, default=1)
     p.add_argument('--fs', type=int, default=1)
     p.add_argument('--image', default=None)
+    p.add_argument('--reboot-seconds', type=float, default=0)
     a = p.parse_args()
     server = Server(('127.0.0.1', a.port), Handler)
-    server.controller = Controller(a.fw, a.fs, a.image)
+    server.controller = Controller(a.fw, a.fs, a.image, a.reboot_seconds)
     print('controller stand-in on 127.0.0.1:%d' % a.port, flush=True)
     server.serve_forever()
 

@@ -55,6 +55,33 @@ namespace DownloadTool.Tests
         }
 
         [Fact]
+        public void ButtonFixedTextAndParametersAfterTheFirstAreDecoded()
+        {
+            using (var form = new MainForm())
+            {
+                ((ViewButton)form.AddWidget(WidgetType.Button)).Text = "OK";
+                string err;
+                ushort[] cfg = BinaryUIConfig.MakeBinaryUIConfig(form.MainDevice, out err);
+                ushort released = (ushort)(((int)PropertyType.PROPERTY_TYPE_BUTTON_STRING_RELEASED_TEXT << 8) | 2);
+                int at = System.Array.IndexOf(cfg, released);
+                cfg[at] = (ushort)(((int)PropertyType.PROPERTY_TYPE_TEXT_STRING_FIXED_TEXT << 8) | 2);
+                MainVar.SetChanged(false);
+                form.NewProject();
+                Assert.True(BinaryUIConfig.LoadBinaryUIConfig(cfg, form.MainDevice, null, out err), err);
+                Assert.Equal("OK", form.MainDevice.DisplayPanel.ListButton.Single().Text);
+            }
+
+            var list = new PropertyList();
+            list.Add((ushort)5);
+            list.Add(1.5f);
+            ushort[] regs = list.ToArray();
+            int idx = 0;
+            var back = PropertyList.FromArray(regs, ref idx);
+            Assert.Equal(new object[] { (ushort)5, 1.5f }, back.Select(p => p.Value));
+            Assert.Equal(regs.Length, idx);
+        }
+
+        [Fact]
         public void EmptyOrMissingConfigIsRefused()
         {
             using (var form = new MainForm())

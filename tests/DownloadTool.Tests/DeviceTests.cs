@@ -30,7 +30,7 @@ namespace DownloadTool.Tests
             }
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "stubs", "controller", "controller.py"))) dir = Path.GetDirectoryName(dir);
-            process = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}\" --port {1} --image \"{2}\"",
+            process = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}\" --port {1} --image \"{2}\" --reboot-seconds 1.5",
                 Path.Combine(dir, "stubs", "controller", "controller.py"), Port, ImageFile)) { UseShellExecute = false, RedirectStandardOutput = true });
             process.StandardOutput.ReadLine();
         }
@@ -193,6 +193,59 @@ namespace DownloadTool.Tests
                 Assert.Equal(0xFFFF, modbus.Arr2Short(mb.ReadRegisters(Registers.ReadHolding, 1, 20670, 1), 0));
                 mb.Close();
             }
+        }
+
+        [Fact]
+        public void RealTimeDebugTellsWhenTheDeviceRepliesWithTooFewRegisters()
+        {
+            // A device that answers every read with one register, whatever the count, and echoes writes.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var server = new Thread(() =>
+            {
+                try
+                {
+                    using (TcpClient c = listener.AcceptTcpClient())
+                    {
+                        NetworkStream s = c.GetStream();
+                        byte[] req = new byte[12];
+                        while (s.Read(req, 0, 12) == 12)
+                        {
+                            byte[] reply = req[7] == 6 ? req : new byte[] { req[0], req[1], 0, 0, 0, 5, req[6], req[7], 2, 0, 4 };
+                            s.Write(reply, 0, reply.Length);
+                        }
+                    }
+                }
+                catch (IOException) { }
+            }) { IsBackground = true };
+            server.Start();
+            Config.Instance.IpPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            using (var form = new MainForm())
+            {
+                form.Show();
+                var debug = new RealTimeDebugViaModbus(new modbus(), 1, false, true);
+                List<string> captions = AnsweringDialogs(DialogResult.OK, () =>
+                {
+                    Assert.True(debug.RealTimeDebugStart(2, -1));
+                    for (int i = 0; i < 20; i++) { Application.DoEvents(); Thread.Sleep(100); }
+                });
+                Assert.Equal(new[] { Properties.Resources.msgRealTimeDebugErr }, captions);
+                Assert.True(debug.RealTimeDebugStop());
+            }
+            listener.Stop();
+        }
+
+        [Fact]
+        public void BacnetSearchLetsGoOfTheClientWhenClosed()
+        {
+            var client = new System.IO.BACnet.BacnetClient();
+            using (var search = new Forms.BACnetMSTPDeviceSearchF(client))
+            {
+                search.Show();
+                Assert.NotNull(Field<Delegate>(client, "OnIam"));
+                search.Close();
+            }
+            Assert.Null(Field<Delegate>(client, "OnIam"));
         }
 
         [Fact]

@@ -40,11 +40,13 @@ namespace DownloadTool.Tests
                 Bitmap frame = NextFrame(panel, f => f.GetPixel(60, 65).ToArgb() != Color.White.ToArgb());
                 Assert.NotEqual(Color.White.ToArgb(), frame.GetPixel(60, 65).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), frame.GetPixel(10, 300).ToArgb());
+                Bitmap shown = frame;
 
                 typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 300, 0) });
                 frame = NextFrame(panel, f => f.GetPixel(10, 300).ToArgb() != Color.White.ToArgb());
                 Assert.NotEqual(Color.White.ToArgb(), frame.GetPixel(10, 300).ToArgb());
+                Assert.Throws<ArgumentException>(() => shown.Width);   // a replaced frame is let go
 
                 form.StopEmulation();
                 Assert.False(form.emulateMode);

@@ -104,6 +104,7 @@ namespace DownloadTool.Forms
 
         private void DevicesF_FormClosing(object sender, FormClosingEventArgs e)
         {
+            comm.OnIam -= new BacnetClient.IamHandler(OnIam);
             if (dgDevices.SelectedCells.Count > 0)
             {
                 selectedMac = Convert.ToInt32(dgDevices.Rows[dgDevices.SelectedCells[0].RowIndex].Cells[0].Value);

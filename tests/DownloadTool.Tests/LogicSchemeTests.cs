@@ -124,6 +124,21 @@ namespace DownloadTool.Tests
         }
 
         [Fact]
+        public void AParameterChangesOnlyWhenItsValueDoes()
+        {
+            var delay = new ParameterViewModel("Delay", "Delay:", 1.5f);
+            var speed = new ParameterViewModel("PollSpeed", "Poll speed:", eModbusPollingSpeed.Medium);
+            int changes = 0;
+            delay.ParameterValueChanged += (s, e) => changes++;
+            speed.ParameterValueChanged += (s, e) => changes++;
+            delay.Value = 1.5f;
+            speed.Value = eModbusPollingSpeed.Medium;
+            Assert.Equal(0, changes);
+            delay.Value = 2f;
+            Assert.Equal(1, changes);
+        }
+
+        [Fact]
         public void BlocksAreWrittenAsTextWithTheirParameters()
         {
             using (new MainForm())

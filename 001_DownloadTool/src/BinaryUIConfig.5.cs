@@ -172,7 +172,7 @@ namespace DownloadTool
                         UInt16 length = data[idx++];
                         byte[] b = new byte[length * 2];
                         Buffer.BlockCopy(data, idx * 2, b, 0, length * 2);
-                        retval.Add(new KeyValuePair<eParameterType, object>(t, (short)data[idx]));
+                        retval.Add(new KeyValuePair<eParameterType, object>(t, b));
                         idx += length;
                         break;
                     case eParameterType.System_String:

@@ -63,8 +63,10 @@ namespace DownloadTool
                 if (MainVar.ScreenScale != 1.0f)
                 {
                     Size size = new Size((int)(bitmap.Width * MainVar.ScreenScale), (int)(bitmap.Height * MainVar.ScreenScale));
-                    bitmap = new Bitmap(bitmap, size);
-                    Graphics g = Graphics.FromImage(bitmap);
+                    Bitmap unscaled = bitmap;
+                    bitmap = new Bitmap(unscaled, size);
+                    unscaled.Dispose();
+                    using Graphics g = Graphics.FromImage(bitmap);
                 }
 
             }

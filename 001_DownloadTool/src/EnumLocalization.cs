@@ -80,7 +80,7 @@ namespace DownloadTool
 		public static float ScreenScale = GetScalingFactor();
 		public static float GetScalingFactor()
 		{
-			Graphics g = Graphics.FromHwnd(IntPtr.Zero);
+			using Graphics g = Graphics.FromHwnd(IntPtr.Zero);
 			
 			return (float)g.DpiX / 96;
 		} 

@@ -1004,7 +1004,7 @@ namespace DownloadTool
                         }
                         else { from_addr = (byte)edSlaveAdr.Value; to_addr = from_addr; }
 
-                        for (byte addr = from_addr; addr <= to_addr; addr++)
+                        for (byte addr = from_addr; addr >= from_addr && addr <= to_addr; addr++)
                         {
                             lCheck2.Text = addr.ToString();
                             lCheck2.Refresh();

@@ -217,7 +217,7 @@ namespace DownloadTool
                     {
                         try
                         {
-                            Bitmap bmp = new Bitmap(fName);
+                            using Bitmap bmp = new Bitmap(fName);
                             if (bmp.Width > 320 || bmp.Height > 480)
                             {
                                 MsgBox.Show(this, string.Format(Properties.Resources.msgErrPictureLoadSize, fName), Properties.Resources.msgOpenError, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -227,7 +227,7 @@ namespace DownloadTool
                                 if (Items.Count < 255)
                                 {
                                     int idx = Items.Count + 1;
-                                    Bitmap b = new Bitmap(fName);
+                                    using Bitmap b = new Bitmap(fName);
 
                                     if (HasTransparency(b))
                                     {
@@ -271,8 +271,9 @@ namespace DownloadTool
                                 }
                             }
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            MsgBox.Show(this, fName + ": " + ex.Message, Properties.Resources.msgOpenError, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                     }
                 }
@@ -405,8 +406,8 @@ namespace DownloadTool
                         else
                         {
                             //Создаем копию
-                            var orig = new Bitmap(it.Image);
-                            var newImg = MainVar.NewRgb565Bitmap(orig.Width, orig.Height);
+                            using var orig = new Bitmap(it.Image);
+                            using var newImg = MainVar.NewRgb565Bitmap(orig.Width, orig.Height);
                             using (var gfx = Graphics.FromImage(newImg))
                             {
                                 gfx.DrawImage(orig, new Rectangle(0, 0, newImg.Width, newImg.Height));
@@ -428,6 +429,8 @@ namespace DownloadTool
                     else
                     {
                         MsgBox.Show(this, Properties.Resources.msgErrLoadConfigPicturesTooBig, Properties.Resources.msgLoadErr, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        foreach (string tmp in list) File.Delete(tmp);
+                        File.Delete(fName);
                         return null;
                     }
                 }
@@ -465,7 +468,9 @@ namespace DownloadTool
 
             //Конвертируем во временный файл
             err = fName;
-            if (!Img2Bin.Img2BinConvert(files, IconsFileNames, IconsChromaKeyTransparencyFlags, Config.Instance.FileSystemVers, ref err))
+            bool converted = Img2Bin.Img2BinConvert(files, IconsFileNames, IconsChromaKeyTransparencyFlags, Config.Instance.FileSystemVers, ref err);
+            foreach (string tmp in files) File.Delete(tmp);
+            if (!converted)
             {
                 MsgBox.Show(this, string.Format(Properties.Resources.msgErrConvert, err), Properties.Resources.msgConvertErr, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;

@@ -49,7 +49,7 @@ namespace DownloadTool
         /// </summary>
         private void CalcIconSize(Bitmap bm)
         {
-            Bitmap bm1 = MainVar.NewRgb565Bitmap(pic.Image.Width, pic.Image.Height);
+            using Bitmap bm1 = MainVar.NewRgb565Bitmap(pic.Image.Width, pic.Image.Height);
             using (System.Drawing.Graphics gphs = System.Drawing.Graphics.FromImage(bm1))
                 gphs.DrawImage(bm, new System.Drawing.Rectangle(0, 0, bm1.Width, bm1.Height));
             string szTempFile = Path.GetTempFileName();
@@ -74,7 +74,7 @@ namespace DownloadTool
                 pic.Load(fName);
                 // Copied because pic.Image is replaced below; this copy stays the source for the
                 // size estimate.
-                Bitmap loadedBitmap = new Bitmap(pic.Image);
+                using Bitmap loadedBitmap = new Bitmap(pic.Image);
                 Bitmap bm = MainVar.NewRgb565Bitmap(pic.Image.Width, pic.Image.Height);
                 using (System.Drawing.Graphics gphs = System.Drawing.Graphics.FromImage(bm))
                     gphs.DrawImage(loadedBitmap, new System.Drawing.Rectangle(0, 0, bm.Width, bm.Height));

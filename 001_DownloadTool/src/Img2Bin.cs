@@ -119,7 +119,7 @@ namespace DownloadTool
                     {
                         // A null name gets length 0 and adds no bytes, so later offsets stay
                         // right.
-                        int len = OriginalImgFileNames[i] != null ? OriginalImgFileNames[i].Length : 0;
+                        int len = OriginalImgFileNames[i] != null ? Encoding.UTF8.GetByteCount(OriginalImgFileNames[i]) : 0;
                         converted.AddRange(BitConverter.GetBytes(addr));
                         converted.AddRange(BitConverter.GetBytes(len));
                         addr += len;
@@ -132,7 +132,7 @@ namespace DownloadTool
                     {
                         if (OriginalImgFileNames[i] != null)
                         {
-                            byte[] ofn = Encoding.ASCII.GetBytes(OriginalImgFileNames[i]);
+                            byte[] ofn = Encoding.UTF8.GetBytes(OriginalImgFileNames[i]);
                             converted.AddRange(ofn);
                         }
                         i++;
@@ -198,7 +198,7 @@ namespace DownloadTool
                         using (MemoryStream source = new MemoryStream(data, addr, len))
                         {
                             byte[] file_bytes = source.ToArray();
-                            orig_filenames[i] = Encoding.ASCII.GetString(file_bytes);
+                            orig_filenames[i] = Encoding.UTF8.GetString(file_bytes);
                         }
                     }
                 }

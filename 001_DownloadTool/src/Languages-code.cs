@@ -55,9 +55,7 @@ namespace DownloadTool
 
         public LanguageTemplate(string name, string nativename, string isocode, string cult)
         {
-            // Name receives the nativename argument, so Name and NativeName both read "Deutsch"
-            // for German and Equals compares these native names.
-            Name = nativename;
+            Name = name;
             NativeName = nativename;
             ISOCode = isocode;
             Culture = cult;

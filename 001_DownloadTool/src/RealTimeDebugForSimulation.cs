@@ -78,6 +78,8 @@ namespace DownloadTool
                 {
                     exception = e;
                     terminate = true;
+                    if (MainForm.MainF.IsHandleCreated)
+                        MainForm.MainF.BeginInvoke((MethodInvoker)(() => MsgBox.Show(MainForm.MainF, string.Format(Properties.Resources.logReadDevEx, e.Message), Properties.Resources.msgRealTimeDebugErr, MessageBoxButtons.OK, MessageBoxIcon.Error)));
                 }
             }
         }
@@ -91,7 +93,7 @@ namespace DownloadTool
 
                 if (logicConfigCRC != -1)
                 {
-                    ushort ver = 0;
+                    ushort ver = DeviceSimulation.DS_ReadSingleInputReg(HR_APP_HW_VERSION);
                     short type = 0;
 
                     if (ver != Config.Instance.HardwareId)

@@ -362,9 +362,9 @@ namespace DownloadTool
             Rectangle rect1 = e.Bounds;
 
             string txt1 = e.Value.ToString();
-            Font font1 = new Font("Arial", 9f, FontStyle.Regular);
+            using Font font1 = new Font("Arial", 9f, FontStyle.Regular);
             Color color1 = (Color)e.Value;
-            System.Drawing.Brush brush1 = new SolidBrush(color1);
+            using System.Drawing.Brush brush1 = new SolidBrush(color1);
             gg.FillRectangle(brush1, rect1.X, rect1.Y, rect1.Width, rect1.Height); //now display the color
 
         }

@@ -261,7 +261,7 @@ namespace DownloadTool
                 f.WriteLine("PositionX=" + PositionX.ToString());
                 f.WriteLine("PositionY=" + PositionY.ToString());
                 f.WriteLine("FontSize=" + ((int)FontSize).ToString());
-                f.WriteLine("Text=" + Text);
+                f.WriteLine("Text=" + _text);
                 f.WriteLine("TextPressed=" + TextPressed);
                 if (TextColor == Color.Transparent) f.WriteLine("TextColor=4");
                 else f.WriteLine("TextColor=" + MainVar.Color_to_RGB565(TextColor).ToString());
@@ -291,7 +291,7 @@ namespace DownloadTool
             ButtonType = el.ButtonType;
             MaxValue = el.MaxValue; MinValue = el.MinValue; StepSize = el.StepSize;
             FontSize = el.FontSize;
-            Text = el.Text; TextPressed = el.TextPressed;
+            Text = el._text; TextPressed = el.TextPressed;
             TextColor = el.TextColor; TextColorPressed = el.TextColorPressed;
             ButtonColor = el.ButtonColor; ButtonColorPressed = el.ButtonColorPressed;
             UserVariableID = el.UserVariableID;

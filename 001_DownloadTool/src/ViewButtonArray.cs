@@ -54,6 +54,7 @@ namespace DownloadTool
             LVGL.ChangeObjectSize(widjetID, Width, Height);
             LVGL.ChangeObjectBorderPadding(widjetID, BorderPadding);
             LVGL.ChangeObjectGap(widjetID, Gap);
+            LVGL.ChangeObjectBorderColor(widjetID, BorderColor, LVGL.lvgl_Object_Part.LV_PART_MAIN);
         }
 
         protected override void UpdateReadOnly()

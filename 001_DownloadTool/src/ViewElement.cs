@@ -231,12 +231,12 @@ namespace DownloadTool
             Rectangle rc = ClientRectangle;
             if (_selected)
             {
-                Pen p = new Pen(Color.Red, 1);
+                using Pen p = new Pen(Color.Red, 1);
                 g.DrawRectangle(p, rc.X, rc.Y, rc.Width - 1, rc.Height - 1);
             }
             else
             {
-                Pen p = new Pen(Color.Gray, 1);
+                using Pen p = new Pen(Color.Gray, 1);
                 p.DashStyle = DashStyle.Dash;
                 g.DrawRectangle(p, rc.X, rc.Y, rc.Width - 1, rc.Height - 1);
             }

@@ -141,8 +141,8 @@ namespace DownloadTool
                     }
                     else
                     {
-                        Bitmap imgSource = new Bitmap(_image);
-                        Bitmap imgTarget = MainVar.NewRgb565Bitmap(imgSource.Width, imgSource.Height);
+                        using Bitmap imgSource = new Bitmap(_image);
+                        using Bitmap imgTarget = MainVar.NewRgb565Bitmap(imgSource.Width, imgSource.Height);
                         using (var gr = Graphics.FromImage(imgTarget))
                         {
                             gr.DrawImage(imgSource, new Rectangle(0, 0, imgTarget.Width, imgTarget.Height));

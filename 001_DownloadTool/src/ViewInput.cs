@@ -62,6 +62,7 @@ namespace DownloadTool
             LVGL.ChangeTextColor(widjetID, TextColor);
             LVGL.ChangeBgColor(widjetID, BackColor);
             LVGL.ChangeObjectBorderPadding(widjetID, BorderPadding);
+            LVGL.ChangeObjectBorderColor(widjetID, BorderColor, LVGL.lvgl_Object_Part.LV_PART_MAIN);
         }
 
 

@@ -78,6 +78,8 @@ namespace DownloadTool.Forms
                 }
                 catch
                 {
+                    MessageBox.Show(Properties.Resources.pErrorBacnetReadMainProperties);
+                    return;
                 }
                 dgDevices.Rows.Add(new_entry.BacAdr.ToString(), new_entry.deviceId.ToString(),
                     new_entry.AppVersion.ToString(), new_entry.Model.ToString() );

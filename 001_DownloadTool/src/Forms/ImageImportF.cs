@@ -114,7 +114,7 @@ namespace DownloadTool.Forms
 			lblAlphaLevelThreshold.Text = trackBarAlphaLevelThreshold.Value.ToString();
 
 			//Process alpha channel
-			var tm = new Bitmap(OriginalBitmap);
+			using var tm = new Bitmap(OriginalBitmap);
 
 			//Create ChromaKey mask
 			for (int h = 0; h < tm.Height; h++)
@@ -129,7 +129,7 @@ namespace DownloadTool.Forms
 				}
 			}
 
-			var converted = MainVar.NewRgb565Bitmap(tm.Width, tm.Height);
+			using var converted = MainVar.NewRgb565Bitmap(tm.Width, tm.Height);
 
 			using (Graphics gr = Graphics.FromImage(converted)) {
 				gr.DrawImage(tm, new Rectangle(0, 0, converted.Width, converted.Height));
@@ -153,13 +153,15 @@ namespace DownloadTool.Forms
 				}
 			}
 
+			Image shown = picBox.Image;
 			picBox.Image = restored;
+			if (shown != null) shown.Dispose();
 		}
 
 		public Bitmap RemoveTransparency(Bitmap src)
 		{
 			var output = MainVar.NewRgb565Bitmap(src.Size.Width, src.Size.Height);
-			var g = Graphics.FromImage(output);
+			using var g = Graphics.FromImage(output);
 			g.Clear(BackgroundColor); //Use the background color as the color for the transparent pixels
 			g.CompositingMode = CompositingMode.SourceOver;
 
@@ -196,7 +198,9 @@ namespace DownloadTool.Forms
 				btSelectPreviewBackColor.Enabled = false;
 				btSelectPreviewBackColor.Visible = false;
 
+				Image shown = picBox.Image;
 				picBox.Image = RemoveTransparency(OriginalBitmap);
+				if (shown != null) shown.Dispose();
 			}
 			else if (cmbbxImageImportOption.SelectedIndex == (int)eImageImportOption.Convert_to_RGB_565_ChromaKey_Transparency)
 			{
@@ -227,7 +231,9 @@ namespace DownloadTool.Forms
 			if (cmbbxImageImportOption.SelectedIndex
 			== (int)eImageImportOption.Convert_to_RGB_565_Remove_Transparency)
 			{
+				Image shown = picBox.Image;
 				picBox.Image = RemoveTransparency(OriginalBitmap);
+				if (shown != null) shown.Dispose();
 			}
 		}
 

@@ -551,10 +551,11 @@ namespace DownloadTool
 				{
 					try
 					{
-						CustomFonts.Dispose();
+						var oldFonts = CustomFonts;
 						CustomFonts = new System.Drawing.Text.PrivateFontCollection();
 						CustomFonts.AddFontFile(OFD.FileName);
 						txtFontFamily = CustomFonts.Families[0];
+						oldFonts.Dispose();
 					}
 					catch (Exception ex)
 					{

@@ -81,6 +81,7 @@ namespace DownloadTool
         //Полная очистка списка
         public void Clear()
         {
+            foreach (IconListItem it in Items) it.Dispose();
             Items.Clear();
             panItems.Controls.Clear();
             

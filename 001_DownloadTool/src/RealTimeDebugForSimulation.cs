@@ -139,6 +139,7 @@ namespace DownloadTool
         public void RealTimeDebugSendCMD(List<ushort> cmd)
         {
             _queue.Enqueue(cmd);
+            _signal.Set();
         }
     }
 }

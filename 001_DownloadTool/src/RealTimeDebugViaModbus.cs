@@ -318,6 +318,7 @@ namespace DownloadTool
                             MessageBoxIcon.Warning,
                             MessageBoxDefaultButton.Button2) == DialogResult.No)
                         {
+                            mb.Close();
                             return false;
                         }
                     }
@@ -410,6 +411,7 @@ namespace DownloadTool
         public void RealTimeDebugSendCMD(List<ushort> cmd)
         {
             _queue.Enqueue(cmd);
+            _signal.Set();
         }
     }
 }

@@ -50,7 +50,8 @@ namespace DownloadTool
                         bx.Items.Add(img);
                     }
 
-                    bx.SelectedIndex = Org_value;
+                    if (bx.Items.Count > Org_value)
+                        bx.SelectedIndex = Org_value;
 
                     edSvc.DropDownControl(bx);
                     return bx.SelectedItem == null ? value : (UInt16)bx.SelectedIndex;

@@ -108,6 +108,7 @@ namespace DownloadTool
                 catch (Exception ex)
                 {
                     modbusStatus = "Error opening " + Addr + ":" + port + " " + ex.Message;
+                    tcp.Close();
                     tcp = null;
                     return false;
                 }
@@ -683,7 +684,7 @@ namespace DownloadTool
                     BufToLog(message, true);
                     modbusStatus = "";
                     Write(message, 0, message.Length);
-                    return true;
+                    return modbusStatus == "";
                 }
                 catch (Exception err)
                 {

@@ -153,8 +153,14 @@ namespace DownloadTool.Forms
 				}
 			}
 
+			ShowPreview(restored);
+		}
+
+		/// <summary>Shows the preview and disposes the one it replaces.</summary>
+		private void ShowPreview(Image preview)
+		{
 			Image shown = picBox.Image;
-			picBox.Image = restored;
+			picBox.Image = preview;
 			if (shown != null) shown.Dispose();
 		}
 
@@ -198,9 +204,7 @@ namespace DownloadTool.Forms
 				btSelectPreviewBackColor.Enabled = false;
 				btSelectPreviewBackColor.Visible = false;
 
-				Image shown = picBox.Image;
-				picBox.Image = RemoveTransparency(OriginalBitmap);
-				if (shown != null) shown.Dispose();
+				ShowPreview(RemoveTransparency(OriginalBitmap));
 			}
 			else if (cmbbxImageImportOption.SelectedIndex == (int)eImageImportOption.Convert_to_RGB_565_ChromaKey_Transparency)
 			{
@@ -231,9 +235,7 @@ namespace DownloadTool.Forms
 			if (cmbbxImageImportOption.SelectedIndex
 			== (int)eImageImportOption.Convert_to_RGB_565_Remove_Transparency)
 			{
-				Image shown = picBox.Image;
-				picBox.Image = RemoveTransparency(OriginalBitmap);
-				if (shown != null) shown.Dispose();
+				ShowPreview(RemoveTransparency(OriginalBitmap));
 			}
 		}
 

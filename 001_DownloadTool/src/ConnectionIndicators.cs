@@ -1,0 +1,16 @@
+namespace DownloadTool
+{
+    /// <summary>
+    /// Класс-индикатор достоверности
+    /// </summary>
+    public class ConnectionBadIndicator
+    {
+    }
+
+    /// <summary>
+    /// Класс-индикатор достоверности
+    /// </summary>
+    public class ConnectionOkIndicator
+    {
+    }
+}

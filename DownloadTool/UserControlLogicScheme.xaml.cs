@@ -172,7 +172,7 @@ namespace DownloadTool
 
                     if (realTimeDebugActive)
                     {
-                        var changeSchemeDataToSend = new LogicSchemeRTDebugChangeActivecheme((ushort) activeSchemeID);
+                        var changeSchemeDataToSend = new LogicSchemeRTDebugChangeActiveScheme((ushort) activeSchemeID);
                         MainForm.MainF.MainF_LogicScheme_RealTimeDebugSendCMD(changeSchemeDataToSend.dataToSend);
                     }
                 }

@@ -694,7 +694,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugCreateBlock(UInt16 blockID, UInt16 blockType, UInt16 X, UInt16 Y)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)1);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CREATE_BLOCK);
 			dataToSend.Add(blockID);
 			dataToSend.Add(blockType);
 			dataToSend.Add(X);
@@ -708,7 +708,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugDeleteBlock(UInt16 blockID)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)4);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_DELETE_BLOCK);
 			dataToSend.Add(blockID);
 		}
 	}
@@ -719,7 +719,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugChangeBlockXY( UInt16 blockID, UInt16 X, UInt16 Y)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)3);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CHANGE_BLOCK_XY);
 			dataToSend.Add(blockID);
 			dataToSend.Add(X);
 			dataToSend.Add(Y);
@@ -732,7 +732,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugChangeBlockTitle(UInt16 blockID, UInt16[] str_value)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)2);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CHANGE_BLOCK_TITLE);
 			dataToSend.Add(blockID);
 			dataToSend.Add((UInt16)0);
 			dataToSend.Add((UInt16)0);
@@ -747,7 +747,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugCreateConnection(UInt16 FromBlockID, UInt16 FromConnectorIndex, UInt16 ToBlockID, UInt16 ToConnectorIndex)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)5);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CREATE_LINK);
 			dataToSend.Add(FromBlockID);
 			dataToSend.Add(FromConnectorIndex);
 			dataToSend.Add(ToBlockID);
@@ -761,7 +761,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugDeleteConnection(UInt16 FromBlockID, UInt16 FromConnectorIndex, UInt16 ToBlockID, UInt16 ToConnectorIndex)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)6);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_DELETE_LINK);
 			dataToSend.Add(FromBlockID);
 			dataToSend.Add(FromConnectorIndex);
 			dataToSend.Add(ToBlockID);
@@ -775,7 +775,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugCreateScheme(UInt16 SchemeID)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)7);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CREATE_SCHEME);
 			dataToSend.Add(SchemeID);
 		}
 	}
@@ -786,7 +786,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugChangeSchemeTitle(UInt16 SchemeID, UInt16[] str_value)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)8);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CHANGE_SCHEME_TITLE);
 			dataToSend.Add(SchemeID);
 			dataToSend.Add((UInt16)0);
 			dataToSend.Add((UInt16)0);
@@ -801,7 +801,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugDeleteScheme(UInt16 SchemeID)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)9);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_DELETE_SCHEME);
 			dataToSend.Add(SchemeID);
 		}
 	}
@@ -812,7 +812,7 @@ namespace DownloadTool
 		public LogicSchemeRTDebugChangeBlockParam(UInt16 blockID, UInt16 parameterType, UInt16 parameterIndex, UInt16[] parameter_value)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)10);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CHANGE_PARAM);
 			dataToSend.Add(blockID);
 			dataToSend.Add(parameterType);
 			dataToSend.Add(parameterIndex);
@@ -829,18 +829,18 @@ namespace DownloadTool
 		public LogicSchemeRTDebugSaveConfig(UInt16 dummy)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)11);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_SAVE_CONFIG);
 		}
 
 	}
 
-	public struct LogicSchemeRTDebugChangeActivecheme
+	public struct LogicSchemeRTDebugChangeActiveScheme
 	{
 		public List<UInt16> dataToSend;
-		public LogicSchemeRTDebugChangeActivecheme(UInt16 SchemeID)
+		public LogicSchemeRTDebugChangeActiveScheme(UInt16 SchemeID)
 		{
 			dataToSend = new List<UInt16>();
-			dataToSend.Add((UInt16)12);
+			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CHANGE_ACTVE_SCHEME);
 			dataToSend.Add(SchemeID);
 		}
 

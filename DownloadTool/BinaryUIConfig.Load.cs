@@ -61,12 +61,12 @@ namespace DownloadTool
                     }
                     else
                     {
-                        Device3 dev2 = new Device3();
-                        dev2.Init();
-                        dev2.SetTheme(Config.Instance.DeviceTheme);
-                        dev2.propertyGrid = dev.propertyGrid;
+                        Device3 screenDevice = new Device3();
+                        screenDevice.Init();
+                        screenDevice.SetTheme(Config.Instance.DeviceTheme);
+                        screenDevice.propertyGrid = dev.propertyGrid;
 
-                        dev.AddScreen(dev2);
+                        dev.AddScreen(screenDevice);
 
                         LVGL.ClearScreen();
 
@@ -712,10 +712,10 @@ namespace DownloadTool
                     for (int i = 0; i < widgetCount; i++)
                     {
                         // Тип виджета
-                        int type_ = cfg[ptr++];
+                        int typeId = cfg[ptr++];
                         Utils.WidgetType type = Utils.WidgetType.None;
-                        if (Enum.IsDefined(typeof(Utils.WidgetType), type_))
-                            type = (Utils.WidgetType)type_;
+                        if (Enum.IsDefined(typeof(Utils.WidgetType), typeId))
+                            type = (Utils.WidgetType)typeId;
 
                         // ID виджета
                         ushort idWidget = cfg[ptr++];
@@ -863,7 +863,7 @@ namespace DownloadTool
                                 button.VirtualMode = (MainVar.GetBit(cfg[ptr], 0) == 1);
                                 button.ToggleMode = (MainVar.GetBit(cfg[ptr], 1) == 1);
                                 ptr++;
-                                ushort w7 = cfg[ptr++];
+                                ptr++;
 
                                 bool isTextCleared = false;
 
@@ -1319,7 +1319,7 @@ namespace DownloadTool
                                 if (MainVar.GetBit(cfg[ptr], 3) == 1)
                                     buttonArray.SingleToggleModeOutputType = eSingleButtonModeOutputType.BitPosition;
                                 ptr++;
-                                ushort w7 = cfg[ptr++];
+                                ptr++;
 
                                 // Перебираем все опциональные параметры в соответствии 
                                 // с указанным количеством параметров

@@ -138,7 +138,7 @@ namespace DownloadTool
                 if ((widget as ViewIcon) != null)
                 {
                     ViewIcon w = (widget as ViewIcon);
-                    config.Add(0);                                      // Widget type id.
+                    config.Add((ushort)WidgetType.Icon);                // Widget type id.
                     config.Add(widg_count++);                           // Widget ID.
                     config.Add(0);                                      // Placeholder for number of optional properties.
                     int propertiesCountPosition = config.Count - 1;     // Position in the array of the optional properties count.
@@ -173,7 +173,7 @@ namespace DownloadTool
                 if ((widget as ViewText) != null)
                 {
                     ViewText w = (widget as ViewText);
-                    config.Add(1);                                      // Widget type id.
+                    config.Add((ushort)WidgetType.Text);                // Widget type id.
                     config.Add(widg_count++);                           // Widget ID.
                     config.Add(0);                                      // Placeholder for number of optional properties.
                     int propertiesCountPosition = config.Count - 1;     // Position in the array of the optional properties count.
@@ -224,7 +224,7 @@ namespace DownloadTool
                 if ((widget as ViewSlider) != null)
                 {
                     ViewSlider w = (widget as ViewSlider);
-                    config.Add(3);                                      // Widget type id.
+                    config.Add((ushort)WidgetType.Slider);              // Widget type id.
                     config.Add(widg_count++);                           // Widget ID.
                     config.Add(0);                                      // Placeholder for number of optional properties.
                     int propertiesCountPosition = config.Count - 1;     // Position in the array of the optional properties count.
@@ -258,7 +258,7 @@ namespace DownloadTool
                 if ((widget as ViewButton) != null)
                 {
                     ViewButton w = (widget as ViewButton);
-                    config.Add(2);                                      // Widget type id.
+                    config.Add((ushort)WidgetType.Button);              // Widget type id.
                     config.Add(widg_count++);                           // Widget ID.
                     config.Add(0);                                      // Placeholder for number of optional properties.
                     int propertiesCountPosition = config.Count - 1;     // Position in the array of the optional properties count.
@@ -297,7 +297,7 @@ namespace DownloadTool
                 if ((widget as ViewSwitch) != null)
                 {
                     ViewSwitch w = (widget as ViewSwitch);
-                    config.Add(5);                                      // Widget type id.
+                    config.Add((ushort)WidgetType.Switch);              // Widget type id.
                     config.Add(widg_count++);                           // Widget ID.
                     config.Add(0);                                      // Placeholder for number of optional properties.
                     int propertiesCountPosition = config.Count - 1;     // Position in the array of the optional properties count.
@@ -327,7 +327,7 @@ namespace DownloadTool
                 if ((widget as ViewBar) != null)
                 {
                     ViewBar w = (widget as ViewBar);
-                    config.Add(4);                                      // Widget type id.
+                    config.Add((ushort)WidgetType.Bar);                 // Widget type id.
                     config.Add(widg_count++);                           // Widget ID.
                     config.Add(0);                                      // Placeholder for number of optional properties.
                     int propertiesCountPosition = config.Count - 1;     // Position in the array of the optional properties count.
@@ -360,7 +360,7 @@ namespace DownloadTool
                 if ((widget as ViewImageButton) != null)
                 {
                     ViewImageButton w = (widget as ViewImageButton);
-                    config.Add(6);                                      // Widget type id.
+                    config.Add((ushort)WidgetType.ImageButton);         // Widget type id.
                     config.Add(widg_count++);                           // Widget ID.
                     config.Add(0);                                      // Placeholder for number of optional properties.
                     int propertiesCountPosition = config.Count - 1;     // Position in the array of the optional properties count.
@@ -389,7 +389,7 @@ namespace DownloadTool
                 if ((widget as ViewInput) != null)
                 {
                     ViewInput w = (widget as ViewInput);
-                    config.Add(7);                                      // Widget type id.
+                    config.Add((ushort)WidgetType.Input);               // Widget type id.
                     config.Add(widg_count++);                           // Widget ID.
                     config.Add(0);                                      // Placeholder for number of optional properties.
                     int propertiesCountPosition = config.Count - 1;     // Position in the array of the optional properties count.
@@ -423,7 +423,7 @@ namespace DownloadTool
                 if ((widget as ViewButtonArray) != null)
                 {
                     ViewButtonArray w = (widget as ViewButtonArray);
-                    config.Add(8);                                      // Widget type id.
+                    config.Add((ushort)WidgetType.ButtonArray);         // Widget type id.
                     config.Add(widg_count++);                           // Widget ID.
                     config.Add(0);                                      // Placeholder for number of optional properties.
                     int propertiesCountPosition = config.Count - 1;     // Position in the array of the optional properties count.

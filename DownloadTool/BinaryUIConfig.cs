@@ -66,7 +66,7 @@ namespace DownloadTool
         private static KeyValuePair<Utils.PropertyType, object> DecodeOptionalPropertyMultiReg(ushort[] data, ref int start)
         {
             Utils.PropertyType type = (Utils.PropertyType)(data[start] >> 8);
-            byte num = (byte)data[start];
+            byte length = (byte)data[start];
             dynamic value = null;
 
             switch (type)
@@ -179,7 +179,7 @@ namespace DownloadTool
                 case Utils.PropertyType.PROPERTY_TYPE_SCREEN_STRING_98:
                 case Utils.PropertyType.PROPERTY_TYPE_SCREEN_STRING_99:
                     value = Common.DeserializeParameter(eParameterType.System_String, data, start + 1);
-                    start += (num + 1);
+                    start += (length + 1);
                     break;
 
                 // multi-registers properties : system colors and opacity properties
@@ -197,27 +197,27 @@ namespace DownloadTool
                 case Utils.PropertyType.PROPERTY_TYPE_BUTTON_ARRAY_BUTTON_COLOR_RGB565_RELEASED:
                 case Utils.PropertyType.PROPERTY_TYPE_BUTTON_ARRAY_BUTTON_COLOR_RGB565_PRESSED:
                     value = MainVar.RGB565_to_Color(data[start + 1]);
-                    start = start + (num + 1);
+                    start = start + (length + 1);
                     break;
 
                 case Utils.PropertyType.PROPERTY_TYPE_TEXT_ALIGNMENT:
                     value = (Utils.eAlignment)data[start + 1];
-                    start = start + (num + 1);
+                    start = start + (length + 1);
                     break;
 
                 case Utils.PropertyType.PROPERTY_TYPE_FONT_SIZE:
                     value = (Utils.eFontSize)data[start + 1];
-                    start = start + (num + 1);
+                    start = start + (length + 1);
                     break;
 
                 case Utils.PropertyType.PROPERTY_TYPE_BORDER_PADDING:
                     value = (short)data[start + 1];
-                    start = start + (num + 1);
+                    start = start + (length + 1);
                     break;
 
                 case Utils.PropertyType.PROPERTY_TYPE_GAP:
                     value = (short)data[start + 1];
-                    start = start + (num + 1);
+                    start = start + (length + 1);
                     break;
             }
             return new KeyValuePair<Utils.PropertyType, object>(type, value);

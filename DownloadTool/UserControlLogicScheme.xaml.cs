@@ -235,14 +235,14 @@ namespace DownloadTool
 
                 NodeViewModel new_node = null;
                 var index = 0;
-                var num = bin_config[index++];
-                var j = 0;
+                var schemeTotal = bin_config[index++];
+                var schemeId = 0;
                 var schemeCount = 0;
                 var tmpBlockTitleLength = 0;
 
                 do
                 {
-                    j = bin_config[index++];
+                    schemeId = bin_config[index++];
 
                     var tmpTitleBuf = new ushort[MAX_STR_LEN];
                     var TitleText = "";
@@ -250,7 +250,7 @@ namespace DownloadTool
                     if (bin_config[index] == 0xFFFF)
                     {
                         index++;
-                        TitleText = "Scheme " + (j + 1).ToString();
+                        TitleText = "Scheme " + (schemeId + 1).ToString();
                     }
                     else
                     {
@@ -263,19 +263,19 @@ namespace DownloadTool
                         index += TitleText.Length / 2 + 1;
                     }
 
-                    AddTabItem(j, TitleText);
+                    AddTabItem(schemeId, TitleText);
 
-                    var num2 = bin_config[index++];
-                    for (var i = 0; i < num2; i++)
+                    var blockCount = bin_config[index++];
+                    for (var i = 0; i < blockCount; i++)
                     {
-                        var num3 = bin_config[index++];
+                        var blockId = bin_config[index++];
                         var blockType = (NodeViewModel.eBlockType) bin_config[index++];
                         var text = blockType.ToString();
-                        var num4 = text.IndexOf("_");
-                        if (num4 >= 0)
+                        var underscoreIndex = text.IndexOf("_");
+                        if (underscoreIndex >= 0)
                         {
-                            text = text.Remove(num4, 1);
-                            text = text.Insert(num4, ".");
+                            text = text.Remove(underscoreIndex, 1);
+                            text = text.Insert(underscoreIndex, ".");
                         }
 
                         text = text.Insert(0, "DownloadTool.Blocks.");
@@ -300,24 +300,24 @@ namespace DownloadTool
 
                         foreach (var t in _tabItems)
                         {
-                            if ((int) t.Tag == j)
+                            if ((int) t.Tag == schemeId)
                             {
                                 new_node =
                                     ((MainWindowViewModel) t.Content).CreateNode(
-                                        type, pos, num3, Title, false);
+                                        type, pos, blockId, Title, false);
                                 break;
                             }
                         }
 
 
                         //Parameters in protocol stored in block with less significant bytes first
-                        var num5 = bin_config[index++];
-                        for (var k = 0; k < num5; k++)
+                        var parameterCount = bin_config[index++];
+                        for (var k = 0; k < parameterCount; k++)
                         {
-                            var num6 = (eParameterType) bin_config[index++];
+                            var parameterType = (eParameterType) bin_config[index++];
 
 
-                            if (num6 == eParameterType.System_String)
+                            if (parameterType == eParameterType.System_String)
                             {
                                 tmpBlockTitleLength = MAX_STR_LEN;
                                 if (bin_config.Length - index < MAX_STR_LEN)
@@ -329,7 +329,7 @@ namespace DownloadTool
                                 index += btext.Length / 2 + 1; //+1 is because of '/0' at the end
                                 new_node.Parameters[k].Value = btext;
                             }
-                            else if (num6 == eParameterType.System_Single)
+                            else if (parameterType == eParameterType.System_Single)
                             {
                                 var bytes = new byte[4];
                                 var buf = new ushort[2];
@@ -348,7 +348,7 @@ namespace DownloadTool
                                     new_node.Parameters[k].Value = t;
                                 }
                             }
-                            else if (num6 == eParameterType.System_UInt16)
+                            else if (parameterType == eParameterType.System_UInt16)
                             {
                                 var tp = new_node.Parameters[k].Value.GetType();
                                 if (tp.ToString() == "System.UInt16")
@@ -364,8 +364,8 @@ namespace DownloadTool
                     }
 
                     //Connections count
-                    var num7 = bin_config[index++];
-                    for (var l = 0; l < num7; l++)
+                    var connectionCount = bin_config[index++];
+                    for (var l = 0; l < connectionCount; l++)
                     {
                         var srcNodeId = bin_config[index++];
                         var outConnectorIndex = bin_config[index++];
@@ -373,7 +373,7 @@ namespace DownloadTool
                         var inConnectorIndex = bin_config[index++];
                         for (var m = 0; m < _tabItems.Count; m++)
                         {
-                            if ((int) _tabItems[m].Tag == j)
+                            if ((int) _tabItems[m].Tag == schemeId)
                             {
                                 var connection = new ConnectionViewModel();
                                 connection.SourceConnector = FindBlockByID(
@@ -389,7 +389,7 @@ namespace DownloadTool
                     }
 
                     schemeCount++;
-                } while (schemeCount < num);
+                } while (schemeCount < schemeTotal);
 
                 if (_tabItems.Count == 0)
                 {
@@ -487,7 +487,7 @@ namespace DownloadTool
                         ((MainWindowViewModel) _tabItems[k].Content).network.Nodes[j].WriteToStream(f);
                     }
 
-                    var num2 = 0;
+                    var linkIndex = 0;
                     for (var i = 0; i < ((MainWindowViewModel) _tabItems[k].Content).network.Nodes.Count; i++)
                     {
                         var n_node = ((MainWindowViewModel) _tabItems[k].Content).network.Nodes[i];
@@ -495,10 +495,10 @@ namespace DownloadTool
                         {
                             if (ic.IsConnectionAttached)
                             {
-                                f.WriteLine("***** Link_{0} *****", num2);
-                                f.WriteLine("$Link_{0}", num2);
+                                f.WriteLine("***** Link_{0} *****", linkIndex);
+                                f.WriteLine("$Link_{0}", linkIndex);
                                 ic.AttachedConnections[0].WriteToStream(f);
-                                num2++;
+                                linkIndex++;
                             }
                         }
                     }
@@ -569,7 +569,7 @@ namespace DownloadTool
                         var newNodeIndexInArray = int.Parse(line.Substring(7).Trim());
                         line = f.ReadLine();
                         var KV_Type = line.Split('=');
-                        var tipe = Type.GetType(KV_Type[1]);
+                        var blockType = Type.GetType(KV_Type[1]);
 
                         line = f.ReadLine();
                         var kvx = line.Split('=');
@@ -586,7 +586,7 @@ namespace DownloadTool
                             {
                                 new_node =
                                     ((MainWindowViewModel) _tabItems[n].Content).CreateNode(
-                                        tipe, pos, newNodeIndexInArray, kvname[1],
+                                        blockType, pos, newNodeIndexInArray, kvname[1],
                                         false);
                                 break;
                             }
@@ -948,8 +948,8 @@ namespace DownloadTool
             if (realTimeDebugActive)
             {
                 var param = (ParameterViewModel) sender;
-                ushort[] serializedParameter = Common.SerializeParameter((dynamic)param.Value, out string tType);
-                System.Enum.TryParse(tType, out eParameterType parameterType);
+                ushort[] serializedParameter = Common.SerializeParameter((dynamic)param.Value, out string typeName);
+                System.Enum.TryParse(typeName, out eParameterType parameterType);
                 var paramIndex = 0;
                 for (paramIndex = 0; paramIndex < param.Parent.Parameters.Count; paramIndex++)
                 {
@@ -1169,17 +1169,13 @@ namespace DownloadTool
                 where t.IsClass && t.Namespace == Namespace
                 select t;
 
-            var qq = types.ToList();
-
-
-            foreach (var myType in qq)
+            foreach (var myType in types)
             {
-                var name2 = myType.GetField("UIName");
-                if (name2 != null)
+                var uiNameField = myType.GetField("UIName");
+                if (uiNameField != null)
                 {
-                    var v = name2.GetValue(myType).ToString();
-                    var myType2 = myType;
-                    tvi.Items.Add(new BlocksTreeViewItem {Title = v, BlockType = myType2});
+                    var v = uiNameField.GetValue(myType).ToString();
+                    tvi.Items.Add(new BlocksTreeViewItem {Title = v, BlockType = myType});
                 }
             }
 

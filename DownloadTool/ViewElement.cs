@@ -118,9 +118,9 @@ namespace DownloadTool
             BrowsableAttribute attrib = desriptor.Attributes[typeof(BrowsableAttribute)] as BrowsableAttribute;
             if (attrib != null)
             {
-                FieldInfo isreadonly = MainVar.AttributeField(attrib, "browsable");
-                if (isreadonly != null)
-                    isreadonly.SetValue(attrib, value);
+                FieldInfo browsable = MainVar.AttributeField(attrib, "browsable");
+                if (browsable != null)
+                    browsable.SetValue(attrib, value);
             }
             if (!_loadMode) MainVar.SetChanged(true);
         }

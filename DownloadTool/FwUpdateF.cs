@@ -115,7 +115,7 @@ namespace DownloadTool
 
         private System.Threading.Thread? BootThread = null;
         private Int32 BarValue = 0;
-        private int find = 0;
+        private int foundCount = 0;
 
         private System.ComponentModel.IContainer? components = null;
 
@@ -296,7 +296,7 @@ namespace DownloadTool
         ushort[] GetRebootCommand()
         {
             ushort[] data = new ushort[5];   //длина команды
-            data[0] = 6;
+            data[0] = (ushort)MainVar.BOOTLOADER_AND_APP_DATA_LOADER_COMMANDS.REBOOT_CMD;
             data[1] = (ushort)data.Length;
             data[2] = (ushort)edUpdateHW.Value;
             data[3] = (ushort)((rbInternalMemory.Checked) ? 0 : 1);
@@ -310,7 +310,7 @@ namespace DownloadTool
         ushort[] GetEraseCommand(int fw_len)
         {
             ushort[] data = new ushort[7];   //длина команды
-            data[0] = 1;
+            data[0] = (ushort)MainVar.BOOTLOADER_AND_APP_DATA_LOADER_COMMANDS.ERASE_CMD;
             data[1] = (ushort)data.Length;
             data[2] = (ushort)edUpdateHW.Value;
             data[3] = 1;
@@ -334,7 +334,7 @@ namespace DownloadTool
                 if (data.Length % 2 == 1) wordlen++;
             }
             ushort[] ddata = new ushort[wordlen + 7];               //длина команды
-            ddata[0] = 2;
+            ddata[0] = (ushort)MainVar.BOOTLOADER_AND_APP_DATA_LOADER_COMMANDS.DATA_CMD;
             ddata[1] = (ushort)ddata.Length;
             ddata[2] = (ushort)edUpdateHW.Value;
             ddata[3] = 1;
@@ -357,7 +357,7 @@ namespace DownloadTool
         ushort[] GetVerifyCommand(byte[] data)
         {
             ushort[] ddata = new ushort[8];    //длина команды
-            ddata[0] = 0;
+            ddata[0] = (ushort)MainVar.BOOTLOADER_AND_APP_DATA_LOADER_COMMANDS.VERIFY_CMD;
             ddata[1] = (ushort)ddata.Length;
             ddata[2] = (ushort)edUpdateHW.Value;
             ddata[3] = 0;
@@ -377,7 +377,7 @@ namespace DownloadTool
         ushort[] GetStartCommand()
         {
             ushort[] data = new ushort[5];   //длина команды
-            data[0] = 5;
+            data[0] = (ushort)MainVar.BOOTLOADER_AND_APP_DATA_LOADER_COMMANDS.START_CMD;
             data[1] = (ushort)data.Length;
             data[2] = (ushort)edUpdateHW.Value;
             data[3] = 0;
@@ -465,11 +465,11 @@ namespace DownloadTool
                         }
                         else
                         {
-                            short ksw = (short)modbus.Arr2Short(temp, 4);
+                            short sw = (short)modbus.Arr2Short(temp, 4);
                             hwid = modbus.Arr2Short(temp, 2);
-                            short kfs = (short)modbus.Arr2Short(temp, 0);
-                            Logger.toLog(Resources.msgFindDev, addr, ksw, hwid, kfs);
-                            edDevHw.Text = string.Format("{0}/{1}/{2}", ksw, hwid, kfs);
+                            short fs = (short)modbus.Arr2Short(temp, 0);
+                            Logger.toLog(Resources.msgFindDev, addr, sw, hwid, fs);
+                            edDevHw.Text = string.Format("{0}/{1}/{2}", sw, hwid, fs);
                         }
                     }
 
@@ -837,22 +837,22 @@ namespace DownloadTool
             exception = null;
             try
             {
-                int i2 = 0; // block number
+                int blockNumber = 0;
                 while (!terminate)
                 {
-                    ushort[] cmd = GetDataCommand(tmp, i2);
+                    ushort[] cmd = GetDataCommand(tmp, blockNumber);
 
                     int repeat = 0;
                     byte[]? data = null;
                     repeat = mb.WriteMultipleRegistersWithAnswer(addr, HR_MSG_CMD, (ushort)cmd.Length, cmd, 8, ref data);
                     if (repeat > Config.Instance.RepeatCntOnError || data == null || data.Length == 0)
-                        throw new Exception(Resources.exTransf + " " + i2.ToString());
+                        throw new Exception(Resources.exTransf + " " + blockNumber.ToString());
                     errorCnt += repeat;
-                    if (repeat > Config.Instance.RepeatCntOnError) throw new Exception(Resources.exTransf + " " + i2.ToString());
+                    if (repeat > Config.Instance.RepeatCntOnError) throw new Exception(Resources.exTransf + " " + blockNumber.ToString());
                     transfered++;
 
-                    i2++;
-                    if ((i2) >= allblocks) break;
+                    blockNumber++;
+                    if (blockNumber >= allblocks) break;
                 }
             }
             catch (Exception e)
@@ -943,7 +943,7 @@ namespace DownloadTool
                 {
                     btOpenDeviceList.Enabled = true;
                 }
-                else find = 0;
+                else foundCount = 0;
             }
             else
             {
@@ -994,12 +994,12 @@ namespace DownloadTool
 
                             edDevHw.Visible = false;
                             lCurHW.Visible = false;
-                            find = 0;
+                            foundCount = 0;
 
                             lCheck2.Text = from_addr.ToString();
                             lCheck2.Refresh();
 
-                            lFind2.Text = find.ToString();
+                            lFind2.Text = foundCount.ToString();
                             lFind2.Refresh();
                         }
                         else { from_addr = (byte)edSlaveAdr.Value; to_addr = from_addr; }
@@ -1021,8 +1021,8 @@ namespace DownloadTool
 
                                 edDevHw.Text = string.Format("{0}/{1}/{2}", sw, hwid, fs);
 
-                                find++;
-                                lFind2.Text = find.ToString(); lFind2.Refresh();
+                                foundCount++;
+                                lFind2.Text = foundCount.ToString(); lFind2.Refresh();
                                 // add data to dictionary
                                 FoundDevsDict.Add(addr, edDevHw.Text);
                             }
@@ -1030,7 +1030,7 @@ namespace DownloadTool
                             {
                                 // could be in bootloader
                                 Application.DoEvents(); if (terminate) return;
-                                temp = mb.ReadRegisters(Registers.ReadHolding, addr, (ushort)HR_RO_SF_VERSION, 3);
+                                temp = mb.ReadRegisters(Registers.ReadHolding, addr, HR_RO_SF_VERSION, 3);
                                 if ((temp == null) || (temp.Length == 0))
                                 {
                                     if (cbBroadcast.Checked) continue;
@@ -1040,14 +1040,14 @@ namespace DownloadTool
                                 }
                                 else
                                 {
-                                    short ksw = (short)modbus.Arr2Short(temp, 4);
+                                    short sw = (short)modbus.Arr2Short(temp, 4);
                                     short hwid = (short)modbus.Arr2Short(temp, 2);
-                                    short kfs = (short)modbus.Arr2Short(temp, 0);
+                                    short fs = (short)modbus.Arr2Short(temp, 0);
 
-                                    Logger.toLog(Resources.msgFindDev, addr, ksw, hwid, kfs);
-                                    edDevHw.Text = string.Format("{0}/{1}/{2}", ksw, hwid, kfs);
-                                    find++;
-                                    lFind2.Text = find.ToString(); lFind2.Refresh();
+                                    Logger.toLog(Resources.msgFindDev, addr, sw, hwid, fs);
+                                    edDevHw.Text = string.Format("{0}/{1}/{2}", sw, hwid, fs);
+                                    foundCount++;
+                                    lFind2.Text = foundCount.ToString(); lFind2.Refresh();
                                     // add data to dictionary
                                     FoundDevsDict.Add(addr, edDevHw.Text);
                                 }
@@ -1072,7 +1072,7 @@ namespace DownloadTool
                     btConnect.Image = Resources.check;
                     lCheck.Visible = false;
                     lCheck2.Visible = false;
-                    find = 0;
+                    foundCount = 0;
                     mb.Close();
                 }
             }

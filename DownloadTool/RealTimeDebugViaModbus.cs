@@ -80,7 +80,7 @@ namespace DownloadTool
         {
             try
             {
-                ushort[] parsedData = new ushort[arr[modbus.dx - 1] / 2];
+                ushort[] parsedData = new ushort[arr[modbus.dataOffset - 1] / 2];
 
                 for (int i = 0; i < parsedData.Length; i++)
                 {

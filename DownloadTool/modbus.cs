@@ -18,7 +18,7 @@ namespace DownloadTool
             set
             {
                 overTcp = value;
-                if (value) dx = 9; else dx = 3;
+                if (value) dataOffset = 9; else dataOffset = 3;
             }
         }
 
@@ -348,7 +348,7 @@ namespace DownloadTool
                 //Array to hold request, 8 bytes in length:
                 byte[] message = new byte[8 + (OverTcp?4:0)];
                 //Build outgoing modbus message:
-                BuildMessage(address, 3, start, registers, ref message);
+                BuildMessage(address, (byte)Registers.ReadHolding, start, registers, ref message);
                 //Send modbus message to Serial Port:
                 int len;
                 
@@ -521,14 +521,14 @@ namespace DownloadTool
         {
             switch (func)
             {
-                case 1: return "Read Coils";
-                case 2: return "Read DI";
-                case 3: return "Read Holding";
-                case 4: return "Read Input";
-                case 5: return "Write Single Coil";
-                case 6: return "Write Holding";
-                case 0x0F: return "Write Multi Coils";
-                case 0x10: return "Write Multi Holding";
+                case (byte)Registers.ReadCoils: return "Read Coils";
+                case (byte)Registers.ReadDI: return "Read DI";
+                case (byte)Registers.ReadHolding: return "Read Holding";
+                case (byte)Registers.ReadInput: return "Read Input";
+                case (byte)Registers.WriteSingleCoil: return "Write Single Coil";
+                case (byte)Registers.WriteHolding: return "Write Holding";
+                case (byte)Registers.WriteMultiCoils: return "Write Multi Coils";
+                case (byte)Registers.WriteMultiHolding: return "Write Multi Holding";
             }
             return "Unknown func=" + func.ToString("X2");
         }
@@ -717,7 +717,7 @@ namespace DownloadTool
                 int err = 0;
                 byte[] message = new byte[8 + (OverTcp ? 4 : 0)
                     ];
-                BuildMessage(slaveId, 6, register, data, ref message);
+                BuildMessage(slaveId, (byte)Registers.WriteHolding, register, data, ref message);
                 do
                 {
                     try
@@ -754,7 +754,7 @@ namespace DownloadTool
                                         {
                                           if (answer[0] == slaveId)
                                             {
-                                                if (answer[1] == 6)
+                                                if (answer[1] == (byte)Registers.WriteHolding)
                                                     if (answer.Length >= 8)
                                                         ok = CheckResponse(answer, 8);
                                                 if (ok)
@@ -772,7 +772,7 @@ namespace DownloadTool
                                                     }
                                                     else ok = false;
                                                 }
-                                                if (answer[1] == (6 | 0x80))
+                                                if (answer[1] == ((byte)Registers.WriteHolding | 0x80))
                                                     if (answer.Length >= 5)
                                                         ok = CheckResponse(answer, 5);
                                                 if (ok)
@@ -896,7 +896,7 @@ namespace DownloadTool
                     message[rbuf+7 + i * 2] = (byte)(values[i] >> 8);
                     message[rbuf+8 + i * 2] = (byte)(values[i]);
                 }
-                BuildMessage(address, 16, start, regCnt, ref message);
+                BuildMessage(address, (byte)Registers.WriteMultiHolding, start, regCnt, ref message);
                 if (OverTcp)
                 {
                     ushort len = (ushort)(7 + regCnt * 2);
@@ -935,7 +935,7 @@ namespace DownloadTool
                                         {
                                             if (answer[0] == address)
                                             {
-                                                if (answer[1] == 16)
+                                                if (answer[1] == (byte)Registers.WriteMultiHolding)
                                                     if (answer.Length >= 8)
                                                         ok = CheckResponse(answer, 8);
                                                 if (ok)
@@ -953,7 +953,7 @@ namespace DownloadTool
                                                     }
                                                     else ok = false;
                                                 }
-                                                if (answer[1] == (16 | 0x80))
+                                                if (answer[1] == ((byte)Registers.WriteMultiHolding | 0x80))
                                                     if (answer.Length >= 5)
                                                         ok = CheckResponse(answer, 5);
                                                 if (ok)
@@ -1086,7 +1086,7 @@ namespace DownloadTool
                     message[rbuf + 7 + i * 2] = (byte)(values[i] >> 8);
                     message[rbuf + 8 + i * 2] = (byte)(values[i]);
                 }
-                BuildMessage(address, 16, start, regCnt, ref message);
+                BuildMessage(address, (byte)Registers.WriteMultiHolding, start, regCnt, ref message);
                 if (OverTcp)
                 {
                     ushort len = (ushort)(7 + regCnt * 2);
@@ -1127,7 +1127,7 @@ namespace DownloadTool
                                             //FF 10 00 04 00 02  - ответит на любые записи начиная с 0004 там 4 байт+бите CRC 
                                             if (answer[0] == address)
                                             {
-                                                if (answer[1] == 16)
+                                                if (answer[1] == (byte)Registers.WriteMultiHolding)
                                                     if (answer.Length >= 8)
                                                         ok = CheckResponse(answer, 8);
                                                 if (ok)
@@ -1145,7 +1145,7 @@ namespace DownloadTool
                                                     }
                                                     else ok = false;
                                                 }
-                                                if (answer[1] == (16 | 0x80))
+                                                if (answer[1] == ((byte)Registers.WriteMultiHolding | 0x80))
                                                     if (answer.Length >= 5)
                                                         ok = CheckResponse(answer, 5);
                                                 if (ok)
@@ -1297,7 +1297,7 @@ namespace DownloadTool
                     data = 0xff00;
                 else
                     data = 0;
-                BuildMessage(slaveId, 5, register, data, ref message);
+                BuildMessage(slaveId, (byte)Registers.WriteSingleCoil, register, data, ref message);
                 try
                 {
                     BufToLog(message, true);
@@ -1397,12 +1397,12 @@ namespace DownloadTool
         }
 
         //regType 3 or 4
-        public byte[] sendRequest(byte slaveId, ushort register, ushort count, int rType)
+        public byte[] sendRequest(byte slaveId, ushort register, ushort count, int regType)
         {
             byte[] message = new byte[8+(OverTcp ? 4 : 0)];
-            byte func = 3;
-            if (rType == 4)
-                func = 4;
+            byte func = (byte)Registers.ReadHolding;
+            if (regType == (int)Registers.ReadInput)
+                func = (byte)Registers.ReadInput;
             if (count == 0) count = 1;
             BuildMessage(slaveId, func, register, count, ref message);
 
@@ -1446,7 +1446,7 @@ namespace DownloadTool
         public byte[] writeRequest6(byte slaveId, ushort register, ushort data)
         {
             byte[] message = new byte[8 + (OverTcp ? 4 : 0)];
-            BuildMessage(slaveId, 6, register, data, ref message);
+            BuildMessage(slaveId, (byte)Registers.WriteHolding, register, data, ref message);
             try
             {
                 BufToLog(message, true);
@@ -1464,7 +1464,7 @@ namespace DownloadTool
                     }
                     if (!OverTcp)
                     {
-                        if (answer.Length == 5 && answer[1] == (6 | 0x80))
+                        if (answer.Length == 5 && answer[1] == ((byte)Registers.WriteHolding | 0x80))
                         {
                             modbusStatus = "Slave device send error " + answer[2].ToString("x2");
                             return new byte[0];
@@ -1483,24 +1483,24 @@ namespace DownloadTool
             }
         }
 
-        internal static int dx = 3;
+        internal static int dataOffset = 3;
         public static ushort Arr2Short(byte[] arr, int start)
         {
             //+3 -индекс
-            if (arr.Length <= start + dx + 1)
+            if (arr.Length <= start + dataOffset + 1)
                 return 0;
-            return (ushort)((arr[start + dx] << 8) + arr[start + dx + 1]);
+            return (ushort)((arr[start + dataOffset] << 8) + arr[start + dataOffset + 1]);
         }
 
         public static byte[] Arr2Bytes(byte[] arr, bool isTcp)
         {
-            if (arr.Length <= dx + 1)
+            if (arr.Length <= dataOffset + 1)
                 return new byte[0];
-            byte[] barr = new byte[arr.Length - dx - (isTcp ? 0 : 2)];
+            byte[] barr = new byte[arr.Length - dataOffset - (isTcp ? 0 : 2)];
             for (int i = 0; i < barr.Length; i++)
             {
-                barr[i + 1] = arr[i + dx];
-                barr[i] = arr[i + dx + 1];
+                barr[i + 1] = arr[i + dataOffset];
+                barr[i] = arr[i + dataOffset + 1];
                 i++;
             }
             return barr;

@@ -159,11 +159,11 @@ namespace DownloadTool
                             // make the DateTime constructor throw, which lands in the catch.
                             DateTime t = new DateTime(
                                 modbus.Arr2Short(regs, 12) + 2000,
-                                (int)modbus.Arr2Short(regs, 10),
-                                (int)modbus.Arr2Short(regs, 8),
-                                (int)modbus.Arr2Short(regs, 4),
-                                (int)modbus.Arr2Short(regs, 2),
-                                (int)modbus.Arr2Short(regs, 0));
+                                modbus.Arr2Short(regs, 10),
+                                modbus.Arr2Short(regs, 8),
+                                modbus.Arr2Short(regs, 4),
+                                modbus.Arr2Short(regs, 2),
+                                modbus.Arr2Short(regs, 0));
                             lbCurrentDateTime.Text = t.ToString();
                         }
                         else
@@ -201,7 +201,7 @@ namespace DownloadTool
         private ushort[] GetSetRTCCommand(uint timestamp)
         {
             ushort[] data = new ushort[7];
-            data[0] = 10;
+            data[0] = (ushort)MainVar.BOOTLOADER_AND_APP_DATA_LOADER_COMMANDS.SET_RTC_CMD;
             data[1] = (ushort)data.Length;
             data[2] = Config.Instance.HardwareId;
             data[3] = 0;
@@ -281,7 +281,7 @@ namespace DownloadTool
                         uint timestamp = (uint)(now - new DateTime(1970, 1, 1)).TotalSeconds;
                         btWriteRTC.Enabled = false;
                         ushort[] rtc = GetSetRTCCommand(timestamp);
-                        mb.WriteMultipleRegisters((byte)slaveAdr, HR_MSG_CMD, (ushort)rtc.Length, rtc, 0);
+                        mb.WriteMultipleRegisters(slaveAdr, HR_MSG_CMD, (ushort)rtc.Length, rtc, 0);
                         // Gives the device 100 ms before its clock is read back.
                         System.Threading.Thread.Sleep(100);
 
@@ -293,11 +293,11 @@ namespace DownloadTool
                         {
                             DateTime t = new DateTime(
                                 modbus.Arr2Short(regs, 12) + 2000,
-                                (int)modbus.Arr2Short(regs, 10),
-                                (int)modbus.Arr2Short(regs, 8),
-                                (int)modbus.Arr2Short(regs, 4),
-                                (int)modbus.Arr2Short(regs, 2),
-                                (int)modbus.Arr2Short(regs, 0));
+                                modbus.Arr2Short(regs, 10),
+                                modbus.Arr2Short(regs, 8),
+                                modbus.Arr2Short(regs, 4),
+                                modbus.Arr2Short(regs, 2),
+                                modbus.Arr2Short(regs, 0));
                             // Success needs the readback within 2 s of the captured PC time, in
                             // either direction. A readback 1.3 s after now passes, while one 2.0 s
                             // off fails. The 100 ms pause and the truncated timestamp both count
@@ -330,7 +330,7 @@ namespace DownloadTool
                         uint timestamp = (uint)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
                         btWriteRTC.Enabled = false;
                         ushort[] rtc = GetSetRTCCommand(timestamp);
-                        mb.WriteMultipleRegisters((byte)slaveAdr, HR_MSG_CMD, (ushort)rtc.Length, rtc, 0);
+                        mb.WriteMultipleRegisters(slaveAdr, HR_MSG_CMD, (ushort)rtc.Length, rtc, 0);
                         btWriteRTC.Enabled = true;
 
                         MsgBox.Show(this, Resources.msgDTSuccess, Resources.wSetDT, MessageBoxButtons.OK, MessageBoxIcon.Information);

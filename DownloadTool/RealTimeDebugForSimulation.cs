@@ -58,7 +58,7 @@ namespace DownloadTool
                     while (_queue.TryDequeue(out cmd))
                     {
                         ushort[] arr = cmd.ToArray();
-                        if (arr[0] == 12)
+                        if (arr[0] == (ushort)eLogicSchemeRTDebugCMD.CMD_CHANGE_ACTVE_SCHEME)
                         {
                             DeviceSimulation.DS_WriteSingleHoldingReg(HR_REG_ADR_REAL_TIME_DEBUG_ACTIVE_SCHEME_ID, arr[1]);
                         }
@@ -89,12 +89,10 @@ namespace DownloadTool
             try
             {
                 terminate = false;
-                int d = 0, e = 0;
 
                 if (logicConfigCRC != -1)
                 {
                     ushort ver = DeviceSimulation.DS_ReadSingleInputReg(HR_APP_HW_VERSION);
-                    short type = 0;
 
                     if (ver != Config.Instance.HardwareId)
                     {

@@ -164,7 +164,7 @@ namespace DownloadTool
                         ushort[] arr = cmd.ToArray();
                         int res = 0;
                         Thread.Sleep(10);
-                        if (arr[0] == 12)
+                        if (arr[0] == (ushort)eLogicSchemeRTDebugCMD.CMD_CHANGE_ACTVE_SCHEME)
                         {
                             res = 0;
                             for (var i = 0; i < 3; i++)
@@ -287,15 +287,15 @@ namespace DownloadTool
                     return false;
                 }
 
-                int d = 0, e = 0;
+                int writeErrors = 0, attempt = 0;
 
                 if (logicConfigCRC != -1)
                 {
                     //read HW version
                     ushort ver = 0;
                     short type = 0;
-                    e = 0;
-                    byte[] cmdRes = mb.ReadRegisters(Registers.ReadInput, addr, 1000, 3);
+                    attempt = 0;
+                    byte[] cmdRes = mb.ReadRegisters(Registers.ReadInput, addr, HR_APP_HW_VERSION, 3);
                     if ((cmdRes != null) && (cmdRes.Length != 0))
                     {
                         ver = modbus.Arr2Short(cmdRes, 0);
@@ -345,16 +345,16 @@ namespace DownloadTool
                         return false;
                     }
 
-                    e = 0;
-                    for (e = 0; e < 3; e++)
+                    attempt = 0;
+                    for (attempt = 0; attempt < 3; attempt++)
                     {
-                        d = mb.WriteSingleRegister(addr, 150, 19324);
-                        if (d == 0)
+                        writeErrors = mb.WriteSingleRegister(addr, 150, MainVar.WR_APP_EN_CONFIG_WRITE_PASSWORD);
+                        if (writeErrors == 0)
                             break;
                         else
                             System.Threading.Thread.Sleep(10);
                     }
-                    if (e == 3)
+                    if (attempt == 3)
                     {
                         mb.Close();
                         return false;
@@ -362,16 +362,16 @@ namespace DownloadTool
                     Thread.Sleep(10);
                 }
 
-                e = 0;
-                for (e = 0; e < 3; e++)
+                attempt = 0;
+                for (attempt = 0; attempt < 3; attempt++)
                 {
-                    d = mb.WriteSingleRegister(addr, HR_REG_ADR_REAL_TIME_DEBUG_ACTIVE_SCHEME_ID, (ushort)activeSchemeID);
-                    if (d == 0) 
+                    writeErrors = mb.WriteSingleRegister(addr, HR_REG_ADR_REAL_TIME_DEBUG_ACTIVE_SCHEME_ID, (ushort)activeSchemeID);
+                    if (writeErrors == 0) 
                         break;
                     else
                         System.Threading.Thread.Sleep(10);
                 }
-                if (e == 3)
+                if (attempt == 3)
                 {
                     mb.Close();
                     return false;

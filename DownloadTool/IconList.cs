@@ -48,7 +48,7 @@ namespace DownloadTool
         //Добавление в список
         public int AddItem(IconListItem it)
         {
-            it.LoadedFromBfsFle = false;
+            it.LoadedFromBfsFile = false;
 
             Items.Add(it);
             
@@ -62,7 +62,7 @@ namespace DownloadTool
             IconListItem it = new IconListItem(RawImageData, original_icon_file_name);
             it.Id = Items.Count + 1;
             it.ChromaKeyTransparency = hasChromaKeyTransparencyFlag;
-            it.LoadedFromBfsFle = true;
+            it.LoadedFromBfsFile = true;
             Items.Add(it);
 
             UpdateList();
@@ -219,7 +219,7 @@ namespace DownloadTool
                         try
                         {
                             using Bitmap bmp = new Bitmap(fName);
-                            if (bmp.Width > 320 || bmp.Height > 480)
+                            if (bmp.Width > MainVar.DevWidth || bmp.Height > MainVar.DevHeight)
                             {
                                 MsgBox.Show(this, string.Format(Properties.Resources.msgErrPictureLoadSize, fName), Properties.Resources.msgOpenError, MessageBoxButtons.OK, MessageBoxIcon.Error);
                             }
@@ -393,9 +393,9 @@ namespace DownloadTool
 
                     string fName = Path.GetTempFileName();
                     
-                    if (it.LoadedFromBfsFle)
+                    if (it.LoadedFromBfsFile)
                     {
-                        File.WriteAllBytes(fName, it.RawImageDataLoadedFromBfsFle);
+                        File.WriteAllBytes(fName, it.RawImageDataLoadedFromBfsFile);
                     }
                     else
                     {
@@ -448,7 +448,7 @@ namespace DownloadTool
         //Записать во временные файлы
         public bool SaveFS(string fName, bool WriteIconsFileNamesToFS)
         {
-            if (fName == "NO_NEED_WRITE_FS")
+            if (fName == MainVar.NoNeedWriteFS_Cmd)
             {
                 return true;
             }

@@ -21,8 +21,8 @@ namespace DownloadTool
         public string IconFileName = "";
         public bool ChromaKeyTransparency = false;
 
-        public byte[] RawImageDataLoadedFromBfsFle;
-        public bool LoadedFromBfsFle = false;
+        public byte[] RawImageDataLoadedFromBfsFile;
+        public bool LoadedFromBfsFile = false;
 
         /// <summary>
         /// Estimated size in bytes: the length of the image saved as a 16-bit BMP, or the length of
@@ -160,11 +160,11 @@ namespace DownloadTool
             InitializeComponent();
             try
             {
-                RawImageDataLoadedFromBfsFle = RawImageData;
+                RawImageDataLoadedFromBfsFile = RawImageData;
                 IconSize = RawImageData.Length;
                 IconSize += 2500; // idarray
                 // The image reads from its stream for as long as it lives, so the stream stays open.
-                MemoryStream ms = new MemoryStream(RawImageDataLoadedFromBfsFle);
+                MemoryStream ms = new MemoryStream(RawImageDataLoadedFromBfsFile);
                 pic.Image = Image.FromStream(ms, true);
                 IconFileName = fName;
                 this.IconHeight = pic.Image.Height;

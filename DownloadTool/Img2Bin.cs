@@ -54,9 +54,9 @@ namespace DownloadTool
                 }
 
                 // fill background image lookup table checksum
-                byte[] crc32 = new byte[2];
-                modbus.GetCRC(converted.ToArray(), converted.Count + 2, ref crc32);
-                converted.AddRange(crc32);
+                byte[] tableCrc = new byte[2];
+                modbus.GetCRC(converted.ToArray(), converted.Count + 2, ref tableCrc);
+                converted.AddRange(tableCrc);
 
                 // The table is at most 7 + 8*255 + 2 = 2049 bytes, so the fill count stays
                 // positive; with no images nothing is padded and no trailing checksum follows.
@@ -86,10 +86,10 @@ namespace DownloadTool
                     if (converted.Count % 4096 != 0)
                     {
                         // add trailing FFs
-                        int syz = 4096 - converted.Count % 4096;
-                        byte[] ffs = new byte[syz];
+                        int paddingCount = 4096 - converted.Count % 4096;
+                        byte[] ffs = new byte[paddingCount];
                         sz = 0;
-                        for (sz = 0; sz < syz; sz++) ffs[sz] = 0xFF;
+                        for (sz = 0; sz < paddingCount; sz++) ffs[sz] = 0xFF;
                         converted.AddRange(ffs);
                     }
                 }
@@ -110,8 +110,7 @@ namespace DownloadTool
                 {
                     // Name offsets are relative to the name section and start after its own 8-byte
                     // entries; names of 5 and 8 characters give entries (16,5) and (21,8).
-                    int i0 = 8 * images_count;
-                    addr = i0;
+                    addr = 8 * images_count;
 
                     i = 0;
                     // reserve addresses for names in namesind
@@ -182,7 +181,7 @@ namespace DownloadTool
 
                 // читаем имена файлов-источников изображений, если реальный размер файла больше чем должен быть
                 FileInfo fi = new FileInfo(binFile);
-                int i2 = bimg_shift;
+                int tableOffset = bimg_shift;
                 // Names are present only when the file is longer than the stored size; otherwise
                 // every entry of orig_filenames stays null.
                 if (bimg_shift < fi.Length)
@@ -191,10 +190,10 @@ namespace DownloadTool
                     {
                         // The name table sits at bimg_shift and its addresses are relative to it,
                         // unlike the image table.
-                        int addr = bimg_shift + BitConverter.ToInt32(data, i2);
-                        i2 += 4;
-                        int len = BitConverter.ToInt32(data, i2);
-                        i2 += 4;
+                        int addr = bimg_shift + BitConverter.ToInt32(data, tableOffset);
+                        tableOffset += 4;
+                        int len = BitConverter.ToInt32(data, tableOffset);
+                        tableOffset += 4;
                         using (MemoryStream source = new MemoryStream(data, addr, len))
                         {
                             byte[] file_bytes = source.ToArray();
@@ -204,15 +203,15 @@ namespace DownloadTool
                 }
 
                 // читаем иконки
-                i2 = 7;
+                tableOffset = 7;
                 // The image table starts right after the 7-byte header and holds absolute file
                 // offsets.
                 for (byte i = 0; i < images_count; i++)
                 {
-                    int addr = BitConverter.ToInt32(data, i2);
-                    i2 += 4;
-                    int len = BitConverter.ToInt32(data, i2);
-                    i2 += 4;
+                    int addr = BitConverter.ToInt32(data, tableOffset);
+                    tableOffset += 4;
+                    int len = BitConverter.ToInt32(data, tableOffset);
+                    tableOffset += 4;
                     using (MemoryStream source = new MemoryStream(data, addr, len))
                     {
                         byte[] file_bytes = new byte[len];

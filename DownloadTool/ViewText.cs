@@ -217,11 +217,10 @@ namespace DownloadTool
         /// </summary>
         private void setTextBeforeAfter()
         {
-            string lDefVal;
             switch (_textType)
             {
                 case eTextType.Fixed_Text:
-                    TextBefore = TextAfter = lDefVal = "";
+                    TextBefore = TextAfter = "";
                     break;
 
                 case eTextType.T_C:
@@ -260,7 +259,7 @@ namespace DownloadTool
                     break;
 
                 default:
-                    TextBefore = TextAfter = lDefVal = "";
+                    TextBefore = TextAfter = "";
                     break;
             }
         }
@@ -922,30 +921,30 @@ namespace DownloadTool
                         break;
 
                     case eTextType.Indexed_Text:
-                        int _iTxt = MainVar.USER_VAR[(ushort)UserVariableID];
-                        int texiIdx = 0;
-                        if (_iTxt == 0)
-                            texiIdx = Predefined_1;
-                        else if (_iTxt == 1)
-                            texiIdx = Predefined_2;
-                        else if (_iTxt == 2)
-                            texiIdx = Predefined_3;
-                        else if (_iTxt == 3)
-                            texiIdx = Predefined_4;
-                        else if (_iTxt == 4)
-                            texiIdx = Predefined_5;
-                        else if (_iTxt == 5)
-                            texiIdx = Predefined_6;
-                        else if (_iTxt == 6)
-                            texiIdx = Predefined_7;
-                        else if (_iTxt == 7)
-                            texiIdx = Predefined_8;
-                        else if (_iTxt == 8)
-                            texiIdx = Predefined_9;
-                        else if (_iTxt == 9)
-                            texiIdx = Predefined_10;
+                        int valueIndex = MainVar.USER_VAR[(ushort)UserVariableID];
+                        int textIdx = 0;
+                        if (valueIndex == 0)
+                            textIdx = Predefined_1;
+                        else if (valueIndex == 1)
+                            textIdx = Predefined_2;
+                        else if (valueIndex == 2)
+                            textIdx = Predefined_3;
+                        else if (valueIndex == 3)
+                            textIdx = Predefined_4;
+                        else if (valueIndex == 4)
+                            textIdx = Predefined_5;
+                        else if (valueIndex == 5)
+                            textIdx = Predefined_6;
+                        else if (valueIndex == 6)
+                            textIdx = Predefined_7;
+                        else if (valueIndex == 7)
+                            textIdx = Predefined_8;
+                        else if (valueIndex == 8)
+                            textIdx = Predefined_9;
+                        else if (valueIndex == 9)
+                            textIdx = Predefined_10;
 
-                        txt = TextBefore + getPredefinedText(texiIdx) + TextAfter;
+                        txt = TextBefore + getPredefinedText(textIdx) + TextAfter;
                         break;
 
                     case eTextType.HR_Text:
@@ -955,7 +954,7 @@ namespace DownloadTool
                         break;
 
                     case eTextType.UserVar_Value:
-                        object val = MainVar.USER_VAR[(ushort)((int)UserVariableID)];
+                        object val = MainVar.USER_VAR[(ushort)UserVariableID];
                         if (DataFormat == eUserVarDataFormat.SIGNED_16)
                             val = Convert.ToInt16(val);
                         else
@@ -963,18 +962,18 @@ namespace DownloadTool
                             val = unchecked((UInt16)(Int16)val);
 
                         string tx = "";
-                        float val2 = Convert.ToSingle(val) / (int)Divider;
+                        float scaledValue = Convert.ToSingle(val) / (int)Divider;
                         if (TextFormat == eUserVarFormatOptions.USERVAR_FORMAT_CUSTOM_FORMAT_STR)
                         {
                             if(!string.IsNullOrEmpty(TextCustomFormat))
-                                tx = LVGL.CustomFormat(TextCustomFormat, val2);
+                                tx = LVGL.CustomFormat(TextCustomFormat, scaledValue);
                             else
-                                tx = val2.ToString();
+                                tx = scaledValue.ToString();
                         }
                         else if ((int)TextFormat < 2)
-                            tx = val2.ToString();
+                            tx = scaledValue.ToString();
                         else
-                            tx = val2.ToString(String.Format("F{0}", (int)TextFormat - 2));
+                            tx = scaledValue.ToString(String.Format("F{0}", (int)TextFormat - 2));
 
                         txt = TextBefore + tx + TextAfter;
                         break;
@@ -1055,16 +1054,16 @@ namespace DownloadTool
             if (!WidthWasChangedManually)
             {
                 short width = 0, height = 0;
-                char[] srcc = new[] {
+                char[] replacedChars = new[] {
                     'µ','±','²','³','Ä','Ö','Ü','ä','ö','ü','ẞ','ß','⌀','°'
                 };
-                char[] recc = new[] {
+                char[] replacementChars = new[] {
                     'P','+','*','*','A','O','U','a','o','u','B','B','S','*'
                 };
-                for (int i = 0; i < srcc.Length; i++)
-                    _text = _text.Replace(srcc[i], recc[i]);
+                for (int i = 0; i < replacedChars.Length; i++)
+                    _text = _text.Replace(replacedChars[i], replacementChars[i]);
 
-                LVGL.GetTextSize(_text, (byte)(int)_fontSize, ref height, ref width);
+                LVGL.GetTextSize(_text, (byte)_fontSize, ref height, ref width);
                 if (height > 0 && width > 0)
                 {
                     Height = height + 2;

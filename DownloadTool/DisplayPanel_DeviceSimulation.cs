@@ -8,8 +8,8 @@ namespace DownloadTool
     public class DisplayPanel_DeviceSimulation : UserControl
     {
         private static bool frameBuffer_ready = false;
-        private static Byte[] frameBuffer = new Byte[320 * 480 * 2];
-        private static DeviceSimulation.FPtr keepalive_myfunc = null;
+        private static Byte[] frameBuffer = new Byte[MainVar.DevWidth * MainVar.DevHeight * 2];
+        private static DeviceSimulation.FPtr keepaliveFlushCallback = null;
 
         private System.Windows.Forms.Timer updateTimer;
         private System.ComponentModel.IContainer components = null;
@@ -19,14 +19,14 @@ namespace DownloadTool
             if (Program.IsInDesignMode())
                 return;
             InitializeComponent();
-            this.MinimumSize = new Size(320, 480);
+            this.MinimumSize = new Size(MainVar.DevWidth, MainVar.DevHeight);
         }
 
         public static void ReadyToFlush(int value)
         {
             frameBuffer_ready = false;
             DeviceSimulation.LV_Flush(frameBuffer);
-            backgroundImage = CreateBitmapFromBytes(frameBuffer, 320, 480);
+            backgroundImage = CreateBitmapFromBytes(frameBuffer, MainVar.DevWidth, MainVar.DevHeight);
             frameBuffer_ready = true;
 
         }
@@ -79,8 +79,8 @@ namespace DownloadTool
             if (Program.IsInDesignMode())
                 return;
             this.DoubleBuffered = true;
-            keepalive_myfunc = new DeviceSimulation.FPtr(ReadyToFlush);
-            DeviceSimulation.LV_Init(keepalive_myfunc);
+            keepaliveFlushCallback = new DeviceSimulation.FPtr(ReadyToFlush);
+            DeviceSimulation.LV_Init(keepaliveFlushCallback);
             updateTimer.Enabled = true;
 
         }

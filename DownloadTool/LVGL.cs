@@ -309,19 +309,19 @@ namespace DownloadTool
         {
             switch (fs)
             {
-                case Utils.eFontSize.F8: return (byte)8;
-                case Utils.eFontSize.F10: return (byte)10;
-                case Utils.eFontSize.F12: return (byte)12;
-                case Utils.eFontSize.F14: return (byte)14;
-                case Utils.eFontSize.F16: return (byte)16;
-                case Utils.eFontSize.F20: return (byte)20;
-                case Utils.eFontSize.F24: return (byte)24;
-                case Utils.eFontSize.F28: return (byte)28;
-                case Utils.eFontSize.F32: return (byte)32;
-                case Utils.eFontSize.F36: return (byte)36;
-                case Utils.eFontSize.F42: return (byte)42;
-                case Utils.eFontSize.F48: return (byte)48;
-                default: return (byte)16;
+                case Utils.eFontSize.F8: return 8;
+                case Utils.eFontSize.F10: return 10;
+                case Utils.eFontSize.F12: return 12;
+                case Utils.eFontSize.F14: return 14;
+                case Utils.eFontSize.F16: return 16;
+                case Utils.eFontSize.F20: return 20;
+                case Utils.eFontSize.F24: return 24;
+                case Utils.eFontSize.F28: return 28;
+                case Utils.eFontSize.F32: return 32;
+                case Utils.eFontSize.F36: return 36;
+                case Utils.eFontSize.F42: return 42;
+                case Utils.eFontSize.F48: return 48;
+                default: return 16;
             }
         }
 

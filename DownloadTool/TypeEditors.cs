@@ -44,7 +44,6 @@ namespace DownloadTool
                     bx.Height = (bx.ItemHeight * 7) + 4;
 
                     int Org_value = int.Parse(value.ToString());
-                    int index = 0;
                     foreach (IconListItem img in MainForm.IList.Items)
                     {
                         bx.Items.Add(img);
@@ -91,7 +90,7 @@ namespace DownloadTool
                 if (image_struct != null)
                 {
                     double image_ratio = ((double)image_struct.Image.Width / (double)image_struct.Image.Height);
-                    e.Graphics.DrawImage(image_struct.Image, e.Bounds.X + 2, e.Bounds.Location.Y + 2,  (int)(24),(int)(24/image_ratio) );
+                    e.Graphics.DrawImage(image_struct.Image, e.Bounds.X + 2, e.Bounds.Location.Y + 2,  24,(int)(24/image_ratio) );
                     e.Graphics.DrawString("Icon " + e.Index.ToString() + " " + image_struct.IconWidth.ToString() + "x" + image_struct.IconHeight.ToString() + " " + image_struct.IconFileName, e.Font, fbrush, e.Bounds.X + 48, e.Bounds.Location.Y + 6, StringFormat.GenericDefault);
                 }
                 brush.Dispose();
@@ -360,13 +359,11 @@ namespace DownloadTool
         public override void PaintValue(PaintValueEventArgs e)
         {
             System.Drawing.Graphics gg = e.Graphics;
-            Rectangle rect1 = e.Bounds;
+            Rectangle rect = e.Bounds;
 
-            string txt1 = e.Value.ToString();
-            using Font font1 = new Font("Arial", 9f, FontStyle.Regular);
-            Color color1 = (Color)e.Value;
-            using System.Drawing.Brush brush1 = new SolidBrush(color1);
-            gg.FillRectangle(brush1, rect1.X, rect1.Y, rect1.Width, rect1.Height); //now display the color
+            Color color = (Color)e.Value;
+            using System.Drawing.Brush brush = new SolidBrush(color);
+            gg.FillRectangle(brush, rect.X, rect.Y, rect.Width, rect.Height); //now display the color
 
         }
     }
@@ -407,15 +404,15 @@ namespace DownloadTool
                     {
                         if (i != MainVar.UserVarCnt-1)
                         {
-                            string str1 = "User_Var_" + (i + 1).ToString() + "_HR" + ((int)(i)).ToString();
-                            string Note1 = "";
+                            string name = "User_Var_" + (i + 1).ToString() + "_HR" + i.ToString();
+                            string note = "";
                             
-                            //Set Note1
+                            //Set note
                             if (MainVar.UVNotesDisplayOnly[i] != null)
                                 if (MainVar.UVNotesDisplayOnly[i] != "")
-                                   Note1  = "   " + MainVar.UVNotesDisplayOnly[i];
+                                   note  = "   " + MainVar.UVNotesDisplayOnly[i];
 
-                            bx.Items.Add(str1 +Note1);
+                            bx.Items.Add(name +note);
                         }
                         else
                         {

@@ -62,7 +62,7 @@ namespace DownloadTool
             EventHandler<EventArgs> CopyNetworkEH, EventHandler<EventArgs> PasteNetworkEH, EventHandler<EventArgs> SaveSchemeToFileEH, EventHandler<EventArgs> LoadSchemeFromFileEH,
             EventHandler<EventArgs> RenameSchemeEH)
         {
-            PopulateWithTestData();
+            CreateNetwork();
             blockParameterChangeEventHandler = blockParameterChangeEH;
             blockTitleChangeEventHandler = blockTitleChangeEH;
 
@@ -326,8 +326,8 @@ namespace DownloadTool
         public void NodeDragCompleted(NodeViewModel node)
         {
             //Send net new node position to ctrller
-            LogicSchemeRTDebugChangeBlockXY dateRT = new LogicSchemeRTDebugChangeBlockXY((ushort)node.ID, (ushort)node.X, (ushort)node.Y);
-            MainForm.MainF.MainF_LogicScheme_RealTimeDebugSendCMD(dateRT.dataToSend);
+            LogicSchemeRTDebugChangeBlockXY dataRT = new LogicSchemeRTDebugChangeBlockXY((ushort)node.ID, (ushort)node.X, (ushort)node.Y);
+            MainForm.MainF.MainF_LogicScheme_RealTimeDebugSendCMD(dataRT.dataToSend);
             MainForm.MainF.MainF_LogicScheme_Changed();
         }
 
@@ -340,10 +340,10 @@ namespace DownloadTool
                 // so Cancel leaves it as it was.
                 using (ScriptEditorF popup = new ScriptEditorF())
                 {
-                    popup.Value = ((Block_ScriptLua_8_4)(object)node).Script;
+                    popup.Value = ((Block_ScriptLua_8_4)node).Script;
                     if(popup.ShowDialog()==System.Windows.Forms.DialogResult.OK)
                     {
-                        ((Block_ScriptLua_8_4)(object)node).Script = popup.Value;
+                        ((Block_ScriptLua_8_4)node).Script = popup.Value;
                     }
                 }
             }
@@ -701,7 +701,7 @@ namespace DownloadTool
         /// Assigns through the Network property, so the change notification is raised for the new
         /// empty network.
         /// </summary>
-        private void PopulateWithTestData()
+        private void CreateNetwork()
         {
             Network = new NetworkViewModel();
         }

@@ -114,25 +114,25 @@ namespace DownloadTool.Forms
 			lblAlphaLevelThreshold.Text = trackBarAlphaLevelThreshold.Value.ToString();
 
 			//Process alpha channel
-			using var tm = new Bitmap(OriginalBitmap);
+			using var masked = new Bitmap(OriginalBitmap);
 
 			//Create ChromaKey mask
-			for (int h = 0; h < tm.Height; h++)
+			for (int h = 0; h < masked.Height; h++)
 			{
-				for (int v = 0; v < tm.Width; v++)
+				for (int v = 0; v < masked.Width; v++)
 				{
 					//Replace pixels below the alpha threshold with the ChromaKey color
-					if (tm.GetPixel(v, h).A < trackBarAlphaLevelThreshold.Value)
+					if (masked.GetPixel(v, h).A < trackBarAlphaLevelThreshold.Value)
 					{
-						tm.SetPixel(v, h, Color.FromArgb(255, 0, 255, 0));
+						masked.SetPixel(v, h, Color.FromArgb(255, 0, 255, 0));
 					}
 				}
 			}
 
-			using var converted = MainVar.NewRgb565Bitmap(tm.Width, tm.Height);
+			using var converted = MainVar.NewRgb565Bitmap(masked.Width, masked.Height);
 
 			using (Graphics gr = Graphics.FromImage(converted)) {
-				gr.DrawImage(tm, new Rectangle(0, 0, converted.Width, converted.Height));
+				gr.DrawImage(masked, new Rectangle(0, 0, converted.Width, converted.Height));
 			}
 
 			//Restore transparency

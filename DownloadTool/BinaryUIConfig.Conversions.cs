@@ -76,7 +76,7 @@ namespace DownloadTool
             retval.Add((UInt16)plist.Count()); // Len
             foreach (var parameter in plist)
             {
-                retval.Add((UInt16)parameter.Key); // TypeName
+                retval.Add(parameter.Key); // TypeName
                 if (parameter.Value is UInt16)
                     retval.Add((UInt16)(parameter.Value)); // data
                 else
@@ -128,7 +128,7 @@ namespace DownloadTool
                         idx += 4;
                         break;
                     case eParameterType.System_UInt16:
-                        retval.Add(new KeyValuePair<eParameterType, object>(t, (UInt16)data[idx]));
+                        retval.Add(new KeyValuePair<eParameterType, object>(t, data[idx]));
                         idx++;
                         break;
                     case eParameterType.System_UInt32:

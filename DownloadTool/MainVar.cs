@@ -734,9 +734,9 @@ namespace DownloadTool
 			dataToSend = new List<UInt16>();
 			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CHANGE_BLOCK_TITLE);
 			dataToSend.Add(blockID);
-			dataToSend.Add((UInt16)0);
-			dataToSend.Add((UInt16)0);
-			dataToSend.Add((UInt16)0);
+			dataToSend.Add(0);
+			dataToSend.Add(0);
+			dataToSend.Add(0);
 			dataToSend.AddRange(str_value);
 		}
 	}
@@ -788,9 +788,9 @@ namespace DownloadTool
 			dataToSend = new List<UInt16>();
 			dataToSend.Add((UInt16)eLogicSchemeRTDebugCMD.CMD_CHANGE_SCHEME_TITLE);
 			dataToSend.Add(SchemeID);
-			dataToSend.Add((UInt16)0);
-			dataToSend.Add((UInt16)0);
-			dataToSend.Add((UInt16)0);
+			dataToSend.Add(0);
+			dataToSend.Add(0);
+			dataToSend.Add(0);
 			dataToSend.AddRange(str_value);
 		}
 	}
@@ -816,7 +816,7 @@ namespace DownloadTool
 			dataToSend.Add(blockID);
 			dataToSend.Add(parameterType);
 			dataToSend.Add(parameterIndex);
-			dataToSend.Add((UInt16)0);
+			dataToSend.Add(0);
 			dataToSend.AddRange(parameter_value);
 
 		}

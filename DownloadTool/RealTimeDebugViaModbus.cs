@@ -109,7 +109,7 @@ namespace DownloadTool
                     {
                         realTimeDebugRegsCount = modbus.Arr2Short(cmdRes, 0);
                         realTimeDebugUsedRAM = modbus.Arr2Short(cmdRes, 2);
-                        MainForm.MainF.Invoke((MethodInvoker)(() => { MainForm.MainF.MainF_LogicScheme_RealTimeDebugUsedRAMCallback(((float)realTimeDebugUsedRAM / 10.0).ToString()); }));
+                        MainForm.MainF.Invoke((MethodInvoker)(() => { MainForm.MainF.MainF_LogicScheme_RealTimeDebugUsedRAMCallback((realTimeDebugUsedRAM / 10.0).ToString()); }));
                     }
                     else
                     {

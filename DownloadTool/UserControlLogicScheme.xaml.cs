@@ -948,7 +948,7 @@ namespace DownloadTool
             if (realTimeDebugActive)
             {
                 var param = (ParameterViewModel) sender;
-                ushort[] serializedParameter = Common.SerializeParameter((dynamic)param.Value, out string typeName);
+                ushort[] serializedParameter = Common.SerializeParameter(param.Value, out string typeName);
                 System.Enum.TryParse(typeName, out eParameterType parameterType);
                 var paramIndex = 0;
                 for (paramIndex = 0; paramIndex < param.Parent.Parameters.Count; paramIndex++)

@@ -32,14 +32,14 @@ namespace DownloadTool.Blocks.ModbusRTU
         public UInt16 SlaveAddr
         {
             get { return (UInt16)Parameters[0].Value; }
-            set { if ((value >= 0) && (value <= 247)) { if (Parameters[0].Value != value) Parameters[0].Value = (UInt16)value; } }
+            set { if ((value >= 0) && (value <= 247)) { if (Parameters[0].Value != value) Parameters[0].Value = value; } }
         }
         //
         [Category("Element"), ReadOnly(false), LDisplayName("pRegAddr"), LDescription("pRegAddrDescr")]
         public UInt16 RegAddr
         {
             get { return (UInt16)Parameters[1].Value; }
-            set { if ((value >= 0) && (value <= 65535)) { if (Parameters[1].Value != value) Parameters[1].Value = (UInt16)value; } }
+            set { if ((value >= 0) && (value <= 65535)) { if (Parameters[1].Value != value) Parameters[1].Value = value; } }
         }
         //
         [Category("Element"), ReadOnly(false), LDisplayName("pWriteFunction"), LDescription("pWriteFunctionDescr")]

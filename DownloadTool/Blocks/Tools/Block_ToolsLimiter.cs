@@ -18,8 +18,8 @@ namespace DownloadTool.Blocks.Tools
 
 			InputConnectors.Add(new ConnectorViewModel("AI"));
 			OutputConnectors.Add(new ConnectorViewModel("AQ"));
-			Parameters.Add(new ParameterViewModel("Min", Properties.Resources.pMin2 + ":", (object)0.0f));
-			Parameters.Add(new ParameterViewModel("Max", Properties.Resources.pMax2 + ":", (object)100.0f));
+			Parameters.Add(new ParameterViewModel("Min", Properties.Resources.pMin2 + ":", 0.0f));
+			Parameters.Add(new ParameterViewModel("Max", Properties.Resources.pMax2 + ":", 100.0f));
 		}
 
 		[Category("Element")]

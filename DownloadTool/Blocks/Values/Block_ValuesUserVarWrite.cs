@@ -18,8 +18,8 @@ namespace DownloadTool.Blocks.Values
 			original_UIName = UIName;
 
 			InputConnectors.Add(new ConnectorViewModel(Properties.Resources.mValue));
-			Parameters.Add(new ParameterViewModel("UserVar", Properties.Resources.pUserVar + ":", (object)eUserVarId.UserVar_1_HR0));
-			Parameters.Add(new ParameterViewModel("Format", Properties.Resources.pFormat + ":", (object)eUserVarDataFormat.SIGNED_16));
+			Parameters.Add(new ParameterViewModel("UserVar", Properties.Resources.pUserVar + ":", eUserVarId.UserVar_1_HR0));
+			Parameters.Add(new ParameterViewModel("Format", Properties.Resources.pFormat + ":", eUserVarDataFormat.SIGNED_16));
 		}
 
 		[Category("Element")]

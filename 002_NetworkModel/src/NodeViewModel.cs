@@ -310,22 +310,22 @@ namespace NetworkModel
             if (this.Name != original_UIName) 
                 result.AddRange(Common.makeModbusRegsFromTxt(this.Name));
             else
-                result.Add((UInt16)65535); // 65535 if default
+                result.Add(65535); // 65535 if default
 
             result.Add((UInt16)this.Parameters.Count);
 
             foreach (ParameterViewModel param in this.Parameters)
             {
                 string returnType;
-                // The dynamic cast makes the SerializeParameter overload be chosen by the runtime
+                // Value is dynamic, so the SerializeParameter overload is chosen by the runtime
                 // type of the value, and returnType names the matching eParameterType member; an
                 // unknown name gives code 0.
-                UInt16[] data =  Common.SerializeParameter((dynamic)param.Value, out returnType);
+                UInt16[] data =  Common.SerializeParameter(param.Value, out returnType);
 
-                eParameterType __eParameterType;
-                Enum.TryParse(returnType, out __eParameterType);
+                eParameterType parameterType;
+                Enum.TryParse(returnType, out parameterType);
 
-                result.Add((UInt16)__eParameterType);
+                result.Add((UInt16)parameterType);
                 result.AddRange(data);
             }
 
